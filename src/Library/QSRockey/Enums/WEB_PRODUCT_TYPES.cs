@@ -1,0 +1,29 @@
+namespace SyneRio.Library.QSRockey.Enums
+{
+    // Web licence product types
+    public enum WEB_PRODUCT_TYPES
+    {
+        WEB_PRODUCT_QSP = 1,
+        WEB_PRODUCT_QSR = 2,
+        WEB_PRODUCT_QSTutor = 3,
+        WEB_PRODUCT_QSP_Maint = 4,
+        WEB_PRODUCT_QSR_Maint = 5,
+        WEB_PRODUCT_QSTutor_Maint = 6,
+        WEB_PRODUCT_TEST = 7,
+        WEB_PRODUCT_QSPDeluxe = 8,
+        WEB_PRODUCT_QSPDeluxeMaint = 9,
+        WEB_PRODUCT_SpanTel = 10,
+        WEB_PRODUCT_Omina_full = 11,
+        /// <summary>
+        /// Declared the same as the License namespace enum, so the numbering must stay in step with
+        /// it.
+        /// </summary>
+        WEB_PRODUCT_QSR_ANNUAL_LEASE,
+        WEB_PRODUCT_QSR_MONTHLY_LEASE,
+        WEB_PRODUCT_QSP_ANNUAL_LEASE,
+        WEB_PRODUCT_QSP_MONTHLY_LEASE,
+        WEB_PRODUCT_Omina_ANNUAL_LEASE,
+        WEB_PRODUCT_Omina_MONTHLY_LEASE,
+        WEB_PRODUCT_Manager_MONTHLY_LEASE
+    }
+}
