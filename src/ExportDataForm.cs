@@ -3,8 +3,14 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO;
 using System.Data.SqlClient;
-using System.Data.OleDb;
-using DataBaseTables;
+using JetOleDb;
+using SyneRio.Library.DataBaseTables;
+using SyneRio.Library.DatabaseTables;
+using SyneRio.Library.File;
+using SyneRio.Library.General;
+using SyneRio.Library.ConsoleSetting;
+using SyneRio.Library.Reporting;
+using SyneRio.Presentation;
 
 namespace SyneRio
 {

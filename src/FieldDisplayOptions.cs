@@ -3,6 +3,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using SyneRio.Library.File;
+using SyneRio.Library.General;
 
 namespace SyneRio {
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using SyneRio.Library.General;
+using Enums = SyneRio.Library.General.Enums;
 using SyneRio.Library;
 using SyneRio.Library.Search;
 

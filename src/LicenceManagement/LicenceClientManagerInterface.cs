@@ -3,7 +3,7 @@ using System.Xml;
 using System.Management;
 using System.Reflection;
 
-namespace LicenceManagement
+namespace SyneRio.LicenceServerManager
 {
     /// <summary>
     /// Defines the common messges in transactions between the licence server and client manager
@@ -60,7 +60,7 @@ namespace LicenceManagement
         {
             get
             {
-                return buildMachineId(LicenceServer.Systeminfo.CPUId, LicenceServer.Systeminfo.BiosSerial, LicenceServer.Systeminfo.ComputerName);
+                return buildMachineId(Systeminfo.CPUId, Systeminfo.BiosSerial, Systeminfo.ComputerName);
             }
         }
 
@@ -72,7 +72,7 @@ namespace LicenceManagement
         {
             get
             {
-                return !string.IsNullOrEmpty(LicenceServer.Systeminfo.BiosSerial) || !string.IsNullOrEmpty(LicenceServer.Systeminfo.CPUId);
+                return !string.IsNullOrEmpty(Systeminfo.BiosSerial) || !string.IsNullOrEmpty(Systeminfo.CPUId);
             }
         }
 
@@ -328,19 +328,19 @@ namespace LicenceManagement
                 server_element.AppendChild(attribute_element);
 
                 attribute_element = doc.CreateElement(COMPUTER_NAME);
-                attribute_element.InnerText = LicenceServer.Systeminfo.ComputerName;
+                attribute_element.InnerText = Systeminfo.ComputerName;
                 server_element.AppendChild(attribute_element);
 
                 attribute_element = doc.CreateElement(BIOS_SERIAL);
-                attribute_element.InnerText = LicenceServer.Systeminfo.BiosSerial;
+                attribute_element.InnerText = Systeminfo.BiosSerial;
                 server_element.AppendChild(attribute_element);
 
                 attribute_element = doc.CreateElement(CPU_ID);
-                attribute_element.InnerText = LicenceServer.Systeminfo.CPUId;
+                attribute_element.InnerText = Systeminfo.CPUId;
                 server_element.AppendChild(attribute_element);
 
                 attribute_element = doc.CreateElement(HARDDRIVE_ID);
-                attribute_element.InnerText = LicenceServer.Systeminfo.HardDriveSerialNumber;
+                attribute_element.InnerText = Systeminfo.HardDriveSerialNumber;
                 server_element.AppendChild(attribute_element);
 
                 attribute_element = doc.CreateElement(TCP_PORT);
@@ -392,8 +392,8 @@ namespace LicenceManagement
 
             string message_header = MESSAGE_CLIENT_MANAGER + " "
                                     + out_req.ToString()
-                                    + " " + LicenceServer.Systeminfo.ComputerName
-                                    + " " + LicenceServer.Systeminfo.CPUId + "_" + LicenceServer.Systeminfo.BiosSerial;
+                                    + " " + Systeminfo.ComputerName
+                                    + " " + Systeminfo.CPUId + "_" + Systeminfo.BiosSerial;
 
             return message_header;
         }

@@ -37,7 +37,7 @@ namespace SyneRio.Presentation
 			/// Static, so every instance of the dialog reads and writes the same key.
 			/// </summary>
 			private static LocalRegKey _installOptions= new LocalRegKey(REG_PATH);
-			private static RegToFile _regSave= new RegToFile("QSRScript.reg", REG_PATH);
+			private static RegToFile _regSave= new RegToFile("QSPScript.reg", REG_PATH);
 
 
 

@@ -9,13 +9,10 @@ using SyneRio.Library.File;
 using SyneRio.Library.General;
 using SyneRio.Library.General.Enums;
 using SyneRio.Library.Queue;
-using SyneRio.Library.Utilities;
 using SyneRio.Library.ConsoleSetting;
 using SyneRio.Library.Search;
 using SyneRio.Library.Search.Enums;
 using SyneRio.Components;
-using SyneRio.Library.Search.Exporting;
-using SyneRio.Components.Exporting;
 
 namespace SyneRio.Presentation
 {
@@ -120,7 +117,7 @@ namespace SyneRio.Presentation
 
 			this.pnlOptions.Resize += new EventHandler(pnlOptions_Resize);
 			this.pnlOptions.ControlAdded += new ControlEventHandler(pnlOptions_ControlAdded);
-			this.pnlOptions.Controls.Add(this.CreateSearchPanel());
+			this.pnlOptions.Controls.Add(CreateSearchPanel());
 		}
 
 		/// <summary>
@@ -429,7 +426,7 @@ namespace SyneRio.Presentation
 			this._dataGridView1.RefreshGridRow(row);
 		}
 
-		private SearchPanel CreateSearchPanel()
+		internal static SearchPanel CreateSearchPanel()
 		{
 			SearchPanel result = new SearchPanel();
 			result.AddSearchStatus(new FileItemSearchStatus("Status", "Status"), true);
@@ -496,7 +493,7 @@ namespace SyneRio.Presentation
 
 		private void btnMore_Click(object sender, EventArgs e)
 		{
-			this.pnlOptions.Controls.Add(this.CreateSearchPanel());
+			this.pnlOptions.Controls.Add(CreateSearchPanel());
 			this.btnFewer.Enabled = this.pnlOptions.Controls.Count > 1;
 		}
 

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Obnozo.IntelligentAudioFile;
-using Obnozo.IntelligentAudioFile.Interfaces;
 using SyneRio.Library.General;
 using SyneRio.Presentation;
 using SyneRio.Library.Search;
 using SyneRio.Library.File;
-using Obnozo.FormIAF;
 
 
 

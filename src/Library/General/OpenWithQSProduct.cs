@@ -54,7 +54,7 @@ namespace SyneRio.Library.General
             {
                 // CreateSubKey opens the key or creates it when missing, which can need write
                 // access to HKLM and throw. A missing PATH value returns null.
-                RegistryKey rk   = Registry.LocalMachine.CreateSubKey(key);
+                RegistryKey rk   = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key);
                 try
                 {
                     // A PATH value that is not a string fails the cast, and the error is

@@ -64,7 +64,7 @@ namespace SyneRio.Library.General
 
             try
             {
-                if (File.Exists(filePath))
+                if (System.IO.File.Exists(filePath))
                 {
                     // The path is not quoted inside the /select argument.
                     string argument = "/select, " + filePath;

@@ -171,7 +171,7 @@ namespace SyneRio.Library.Installing
 
 			try
 			{
-				StreamWriter writer = File.CreateText (filename);
+				StreamWriter writer = System.IO.File.CreateText (filename);
 
 				WriteHeader (writer);
 				rc = WriteScript (writer);

@@ -1,6 +1,6 @@
 using Microsoft.Office.Interop.Excel;
 using System.Reflection;
-using System.Data.OleDb;
+using JetOleDb;
 using SyneRio.Library.DatabaseTables;
 using File=SyneRio.Library.File;
 using SyneRio.Library.General;

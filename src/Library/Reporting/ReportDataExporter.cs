@@ -1,4 +1,4 @@
-using System.Data.OleDb;
+using JetOleDb;
 using SyneRio.Library.File;
 using SyneRio.Library.Search;
 using System.Windows.Forms;

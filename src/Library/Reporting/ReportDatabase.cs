@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Obnozo.IntelligentAudioFile;
 using SyneRio.Library.File;
 using System.Collections;
-using System.Data.OleDb;
+using JetOleDb;
 using SyneRio.Library.DatabaseTables;
 using SyneRio.Library.DataBaseTables;
 using System.Threading;
@@ -217,7 +217,7 @@ namespace SyneRio.Library.Reporting
                 Console.WriteLine("Database Created Successfully");
                 // The COM catalog is released right away so its handle on the file does not block
                 // the OLE DB connections opened next.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cat);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(cat)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cat);
                 success = CreateRelationalTables();
                 // Overwrites the table-creation result, so true is returned even if a table could
                 // not be created.

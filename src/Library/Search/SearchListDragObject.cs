@@ -15,7 +15,6 @@ namespace SyneRio.Library.Search
             }
         }
 
-        public delegate void DelegateSearchListDragObjectComplete( SearchListDragObject sender, bool success);
         public event DelegateSearchListDragObjectComplete DragComplete;
 
         public void SendDragComplete(bool success)

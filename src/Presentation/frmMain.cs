@@ -8,14 +8,22 @@ using System.Runtime.InteropServices;
 using System.IO;
 using Obnozo.IntelligentAudioFile;
 using System.Collections;
-using QSLicences;
 using Microsoft.Win32;
-using LicenceManagement;
-using LicenceServerManager;
+using Command_Console;
+using SyneRio.Components;
+using SyneRio.Library.ConsoleSetting;
+using SyneRio.Library.File;
+using SyneRio.Library.General;
+using SyneRio.Library.General.Enums;
+using SyneRio.Library.License;
+using SyneRio.Library.License.Enums;
+using SyneRio.Library.Queue;
+using SyneRio.Library.Search;
+using SyneRio.LicenceServerManager;
 
-namespace SyneRio
+namespace SyneRio.Presentation
 {
-    public partial class Form1 : Form
+    public partial class frmMain : Form
     {
 
         /// <summary>
@@ -27,7 +35,7 @@ namespace SyneRio
         string _concurrent_licence_number = "";
         DateTime _concurrent_maintenance = DateTime.MinValue;
 
-        LicenceClient.SocketListener _concurrentLicence = null;
+        SocketListener _concurrentLicence = null;
 
         [DllImport("user32.dll")]
         static extern bool GetCursorPos(ref Point lpPoint);
@@ -196,17 +204,17 @@ namespace SyneRio
         /// <summary>
         /// Invoke puts the menu change on the UI thread and blocks the caller until it is done.
         /// </summary>
-        private void _licenceServerController__AddServerToList(LicenceClientManager.RemoteLicenceServer server)
+        private void _licenceServerController__AddServerToList(RemoteLicenceServer server)
         {
             Invoke(_delegateAddServerToList, new object[] { server });
         }
 
-        private void _licenceServerController__AddServerToUnlicencedList(LicenceClientManager.RemoteLicenceServer server)
+        private void _licenceServerController__AddServerToUnlicencedList(RemoteLicenceServer server)
         {
             Invoke(_delegateAddUnlicencedServerToList, new object[] { server });
         }
 
-        private void addLicenceServerToList(LicenceClientManager.RemoteLicenceServer server)
+        private void addLicenceServerToList(RemoteLicenceServer server)
         {
             ToolStripMenuItem menu_item = new ToolStripMenuItem(server.ToString());
             menu_item.Tag = server;
@@ -219,7 +227,7 @@ namespace SyneRio
         {
             ToolStripMenuItem menu = (ToolStripMenuItem)sender;
 
-            _licenceServerController.displayRemoteServer((LicenceClientManager.RemoteLicenceServer)menu.Tag);
+            _licenceServerController.displayRemoteServer((RemoteLicenceServer)menu.Tag);
         }
 
         void displayConcurrentLicenceMessage(string message)
@@ -253,7 +261,7 @@ namespace SyneRio
         /// <summary>
         /// Constructor
         /// </summary>
-        public Form1()
+        public frmMain()
         {
             InitializeComponent();
 
@@ -261,7 +269,7 @@ namespace SyneRio
             string version = ver + "." + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Minor;
 
             // Major.minor of this assembly, e.g. 4.2, is the version sent to the licence server.
-            _concurrentLicence = new LicenceClient.SocketListener(LicenceServer.QSClient.QSPRODUCT.QSManager, LicenceClientManagerInterface.LicenceUdpPorts, version);
+            _concurrentLicence = new SocketListener(QSClient.QSPRODUCT.QSManager, LicenceClientManagerInterface.LicenceUdpPorts, version);
             string licence_server = LicenceClientManagerInterface.EnvironmentLicenceServer;
             
             if (licence_server != null)
@@ -272,8 +280,8 @@ namespace SyneRio
                 }
             }
 
-            _concurrentLicence._delegateDisplayConnection += new LicenceClient.SocketListener.delegateDisplayConnection(_concurrentLicence__delegateDisplayConnection);
-            _concurrentLicence._delegateDisplayLicenceMessageReturn += new LicenceClient.SocketListener.delegateDisplayLicenceMessageReturn(_concurrentLicence__delegateDisplayLicenceMessageReturn);
+            _concurrentLicence._delegateDisplayConnection += new SocketListener.delegateDisplayConnection(_concurrentLicence__delegateDisplayConnection);
+            _concurrentLicence._delegateDisplayLicenceMessageReturn += new SocketListener.delegateDisplayLicenceMessageReturn(_concurrentLicence__delegateDisplayLicenceMessageReturn);
 
             _delegateAddServerToList = new LicenceServerManagerController.delegateAddServerToList(addLicenceServerToList);
             _delegateAddUnlicencedServerToList = new LicenceServerManagerController.delegateAddServerToList(addServerToUnlicencedList);
@@ -382,14 +390,14 @@ namespace SyneRio
             }
 
             DirectorytreeView.Nodes.Add(_rootNode);
-            _rootNode.Colour = IconImageDriver.FileDueStatus.imgQueueEmpty;
+            _rootNode.Colour = FileDueStatus.imgQueueEmpty;
 
-            lblUrgent.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(IconImageDriver.FileDueStatus.imgUrgent, IconImageDriver.IconType.ClosedFolder)];
-            lblOverdue.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(IconImageDriver.FileDueStatus.imgOverdue, IconImageDriver.IconType.ClosedFolder)];
-            lblNormal.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(IconImageDriver.FileDueStatus.imgNoPriority, IconImageDriver.IconType.ClosedFolder)];
-            lblQueueEmpty.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(IconImageDriver.FileDueStatus.imgQueueEmpty, IconImageDriver.IconType.ClosedFolder)];
-            lblTime1.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(IconImageDriver.FileDueStatus.imgRequired4Hours, IconImageDriver.IconType.ClosedFolder)];
-            lblTime2.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(IconImageDriver.FileDueStatus.imgRequiredToday, IconImageDriver.IconType.ClosedFolder)];
+            lblUrgent.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(FileDueStatus.imgUrgent, IconType.ClosedFolder)];
+            lblOverdue.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(FileDueStatus.imgOverdue, IconType.ClosedFolder)];
+            lblNormal.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(FileDueStatus.imgNoPriority, IconType.ClosedFolder)];
+            lblQueueEmpty.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(FileDueStatus.imgQueueEmpty, IconType.ClosedFolder)];
+            lblTime1.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(FileDueStatus.imgRequired4Hours, IconType.ClosedFolder)];
+            lblTime2.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(FileDueStatus.imgRequiredToday, IconType.ClosedFolder)];
 
             _title_bar_prefix = "QS Enterprise Manager " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
@@ -399,13 +407,13 @@ namespace SyneRio
             DateTime maintenance_date = QSLicenceInterface.GetMaintenanceDate();
             DateTime app_load_date = QSLicenceInterface.GetLastAppLoadDate();
 
-            QSLicences.QSLicenceGenerator.ProductName = "QSManager";
-            QSLicences.QSLicenceGenerator.ProductVersion = "1.0";
-            QSLicences.QSLicenceGenerator.RegistrationAppName = Application.StartupPath + Path.DirectorySeparatorChar + "QSRegistration.exe";
+            QSLicenceGenerator.ProductName = "QSManager";
+            QSLicenceGenerator.ProductVersion = "1.0";
+            QSLicenceGenerator.RegistrationAppName = Application.StartupPath + Path.DirectorySeparatorChar + "QSRegistration.exe";
 
-            QSLicences.QSLicenceGenerator.SetPasskey("YOUR_PASSKEY");
+            QSLicenceGenerator.SetPasskey("YOUR_PASSKEY");
 
-            _IafGenerator = new QSLicences.QSLicenceGenerator(0);
+            _IafGenerator = new QSLicenceGenerator(0);
 
             _IafGenerator.RegoLogWriter = new LogWriter(ConsoleSettings.IAFRegistrationLogFile);
             if (!ConsoleSettings.EnableDetailedLog)
@@ -445,13 +453,13 @@ namespace SyneRio
             // Otherwise this start counts as one more retry, and the licence server is given 30
             // minutes before the temporary licence lapses. A successful concurrent licence resets
             // the count to 0.
-            if (ConsoleSettings.ConcurrentRegistration.MaxDaysExpired || ConsoleSettings.ConcurrentRegistration.MaxRetriesExpired)
+            if (ConcurrentRegistration.MaxDaysExpired || ConcurrentRegistration.MaxRetriesExpired)
             {
                 startSilentLicenceRefresh();
             }
             else
             {
-                ConsoleSettings.ConcurrentRegistration.numberConcurrentRetries++;
+                ConcurrentRegistration.numberConcurrentRetries++;
                 _licence_expired_timer = new System.Timers.Timer(THIRTY_MINUTES);
                 _licence_expired_timer.Elapsed += new System.Timers.ElapsedEventHandler(_licence_expired_timer_Elapsed);
                 _licence_expired_timer.Enabled = true;
@@ -545,10 +553,10 @@ namespace SyneRio
             {
                 switch (_concurrentLicence.LicenceStatus)
                 {
-                    case LicenceServer.QSClient.LICENCE_RETURN.LICENCE_INVALID_REQUEST:
+                    case QSClient.LICENCE_RETURN.LICENCE_INVALID_REQUEST:
                         message = "We have been unable to connect to the Obnozo Licence server. You will need to restart the product to continue";
                         break;
-                    case LicenceServer.QSClient.LICENCE_RETURN.LICENCE_NOT_REGISTERED:
+                    case QSClient.LICENCE_RETURN.LICENCE_NOT_REGISTERED:
                         message = "We have been unable obtain a licence from the Obnozo Licence server. You will need to restart the product to continue";
                         break;
                 }
@@ -567,7 +575,7 @@ namespace SyneRio
         /// </summary>
         /// <param name="endpoint">The remote IP address of the Concurrent licence server</param>
         /// <param name="status">status from the QSClient method obtainLicence</param>
-        void _concurrentLicence__delegateDisplayLicenceMessageReturn(System.Net.IPEndPoint endpoint, LicenceServer.QSClient.LICENCE_RETURN status)
+        void _concurrentLicence__delegateDisplayLicenceMessageReturn(System.Net.IPEndPoint endpoint, QSClient.LICENCE_RETURN status)
         {
             //Other exceptions will not be displayed to the user 
 	        string message = "";
@@ -576,20 +584,20 @@ namespace SyneRio
             // The menu state is refreshed for every status, including ones not listed.
             switch (status)
             {
-                case LicenceServer.QSClient.LICENCE_RETURN.LICENCE_NOT_REGISTERED:
+                case QSClient.LICENCE_RETURN.LICENCE_NOT_REGISTERED:
                     _licenceServerController.connect(endpoint);
                     break;
-                case LicenceServer.QSClient.LICENCE_RETURN.LICENCE_NUM_EXCEEDED:
+                case QSClient.LICENCE_RETURN.LICENCE_NUM_EXCEEDED:
 		            _temp_licence = false;
 		            message = "You have exceeded the number of licences that can be obtained";
                     _licence_poll_timer.Enabled = false;
                     break;
-                case LicenceServer.QSClient.LICENCE_RETURN.LICENCE_INVALID_VERSION:
+                case QSClient.LICENCE_RETURN.LICENCE_INVALID_VERSION:
 		            _temp_licence = false;
 		            message = "You cannot run this version of software with the current licence";
                     _licence_poll_timer.Enabled = false;
                     break;
-                case LicenceServer.QSClient.LICENCE_RETURN.LICENCE_EXPIRED:
+                case QSClient.LICENCE_RETURN.LICENCE_EXPIRED:
 		            _temp_licence = false;
 		            message = "Your current licence has expired";
                     _licence_poll_timer.Enabled = false;
@@ -614,11 +622,11 @@ namespace SyneRio
         void _concurrentLicence__delegateDisplayConnection(System.Net.IPEndPoint endpoint, string message)
         {
             
-            LicenceServer.QSClient.LICENCE_RETURN status = _concurrentLicence.LicenceStatus;
+            QSClient.LICENCE_RETURN status = _concurrentLicence.LicenceStatus;
 
             // Only a success changes licence state; any other status is left to the message
             // callback.
-            if (status != LicenceServer.QSClient.LICENCE_RETURN.LICENCE_SUCCESS)
+            if (status != QSClient.LICENCE_RETURN.LICENCE_SUCCESS)
             {
                 return;
             }
@@ -629,8 +637,8 @@ namespace SyneRio
             _concurrent_licence = true;
             // Success stamps the date and zeroes the retry count that the constructor checks
             // against its limits. It then closes the registration app, which is no longer needed.
-            ConsoleSettings.ConcurrentRegistration.LastConcurrentDate = DateTime.Now;
-            ConsoleSettings.ConcurrentRegistration.numberConcurrentRetries = 0;
+            ConcurrentRegistration.LastConcurrentDate = DateTime.Now;
+            ConcurrentRegistration.numberConcurrentRetries = 0;
 
             Shell.TerminateRegoApp();
             Invoke(_delegateUpdateLicence);
@@ -926,7 +934,7 @@ namespace SyneRio
         /// <summary>
         /// Only the first selected file is opened.
         /// </summary>
-        void _open_with_menu_MenuClicked(OpenWithQSProduct.PRODUCT_TYPE product_type)
+        void _open_with_menu_MenuClicked(PRODUCT_TYPE product_type)
         {
             
             try
@@ -975,22 +983,22 @@ namespace SyneRio
             Color color = Color.Black;
             if (item.Urgent)
             {
-                color = IconImageDriver.getIconColour(IconImageDriver.FileDueStatus.imgUrgent);
+                color = IconImageDriver.getIconColour(FileDueStatus.imgUrgent);
             }
             else
                 if (item.DateRequired < DateTime.Now)
                 {
-                    color = IconImageDriver.getIconColour(IconImageDriver.FileDueStatus.imgOverdue);
+                    color = IconImageDriver.getIconColour(FileDueStatus.imgOverdue);
                 }
                 else
                     if (item.DateRequired < (DateTime.Now + TimeRequired1))
                     {
-                        color = IconImageDriver.getIconColour(IconImageDriver.FileDueStatus.imgRequired4Hours);
+                        color = IconImageDriver.getIconColour(FileDueStatus.imgRequired4Hours);
                     }
                     else
                         if (item.RequiredToday)
                         {
-                            color = IconImageDriver.getIconColour(IconImageDriver.FileDueStatus.imgRequiredToday);
+                            color = IconImageDriver.getIconColour(FileDueStatus.imgRequiredToday);
                         }
                                 
             row.DefaultCellStyle.ForeColor = color;
@@ -1163,7 +1171,7 @@ namespace SyneRio
             UpdateIconDetails(_rootNode);
         }
 
-        private void SetIconColour(QueueTreeNode node, IconImageDriver.FileDueStatus colour)
+        private void SetIconColour(QueueTreeNode node, FileDueStatus colour)
         {
             node.Colour = colour;
         }
@@ -1230,40 +1238,40 @@ namespace SyneRio
             try
             {
 
-                IconImageDriver.FileDueStatus colour = IconImageDriver.FileDueStatus.imgQueueEmpty;
+                FileDueStatus colour = FileDueStatus.imgQueueEmpty;
 
                 // A queue whose path events are not loaded shows transparent and is rebuilt. The
                 // root is exempt because it has no loader of its own.
                 if ((!node.PathEventsLoaded) && node != _rootNode)
                 {
-                    colour = IconImageDriver.FileDueStatus.imgTransparent;
+                    colour = FileDueStatus.imgTransparent;
                     Invoke(_DelegateRebuildNode, new object[] {node});
                 }
                 else
                 {
                     if (node.Urgent)
                     {
-                        colour = IconImageDriver.FileDueStatus.imgUrgent;
+                        colour = FileDueStatus.imgUrgent;
                     }
                     else
                         if (node.SubNodeEarliestTime < DateTime.Now)
                         {
-                            colour = IconImageDriver.FileDueStatus.imgOverdue;
+                            colour = FileDueStatus.imgOverdue;
                         }
                         else
                             if (node.SubNodeEarliestTime < (DateTime.Now + TimeRequired1))
                             {
-                                colour = IconImageDriver.FileDueStatus.imgRequired4Hours;
+                                colour = FileDueStatus.imgRequired4Hours;
                             }
                             else
                                 if (node.RequiredToday)
                                 {
-                                    colour = IconImageDriver.FileDueStatus.imgRequiredToday;
+                                    colour = FileDueStatus.imgRequiredToday;
                                 }
                                 else
                                     if (node.SubNodeEarliestTime < DateTime.MaxValue)
                                     {
-                                        colour = IconImageDriver.FileDueStatus.imgNoPriority;
+                                        colour = FileDueStatus.imgNoPriority;
                                     }
                 }
                 // The colour and text are set through Invoke only when they change, which avoids a
@@ -1364,12 +1372,12 @@ namespace SyneRio
 
             data_grid.Columns.Clear();
 
-            int num_columns = ConsoleSettings.ColumnDisplays.NumberColumns;
+            int num_columns = ColumnDisplays.NumberColumns;
             if (num_columns > 0)
             {
                 for (int i = 0; i < num_columns; i++)
                 {
-                    string field_name = ConsoleSettings.ColumnDisplays.GetColumnName(i);
+                    string field_name = ColumnDisplays.GetColumnName(i);
 
                     bool entry_found = false;
                     for (int keyword_index = 0; (keyword_index < QueueTreeNode._gridViewFieldKeywords.Keywords.Count) && !entry_found; keyword_index++)
@@ -1634,7 +1642,7 @@ namespace SyneRio
 
         bool _typing_queues_modified = false;
         IContainer components;
-        QSLicences.QSLicenceGenerator _IafGenerator;
+        QSLicenceGenerator _IafGenerator;
 
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.TreeView DirectorytreeView;
@@ -1711,7 +1719,7 @@ namespace SyneRio
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmMain));
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.DirectorytreeView = new System.Windows.Forms.TreeView();
             this.pnlTop = new System.Windows.Forms.Panel();
@@ -2449,7 +2457,7 @@ namespace SyneRio
         private void Form1_Load(object sender, EventArgs e)
         {
 
-            string licence_server = (LicenceManagement.LicenceClientManagerInterface.EnvironmentLicenceServer);
+            string licence_server = (LicenceClientManagerInterface.EnvironmentLicenceServer);
             if (licence_server != null)
             {
                 _licenceServerController.addServer(licence_server);
@@ -2499,13 +2507,13 @@ namespace SyneRio
 
             // Configured columns with no default keyword are added to both the grid keyword set
             // and the global item keywords, so new items carry a value for every shown column.
-            int num_columns = ConsoleSettings.ColumnDisplays.NumberColumns;
+            int num_columns = ColumnDisplays.NumberColumns;
             if (num_columns > 0)
             {
                 for (int i = 0; i < num_columns; i++)
                 {
-                    string field_name = ConsoleSettings.ColumnDisplays.GetColumnName(i);
-                    string field_tag = ConsoleSettings.ColumnDisplays.GetColumnIAFFieldName(i);
+                    string field_name = ColumnDisplays.GetColumnName(i);
+                    string field_tag = ColumnDisplays.GetColumnIAFFieldName(i);
 
                     bool entry_found = false;
                     for (int keyword_index = 0; (keyword_index < QueueTreeNode._gridViewFieldKeywords.Keywords.Count) && !entry_found; keyword_index++)
@@ -2767,7 +2775,7 @@ namespace SyneRio
         {
             try
             {
-                Shell.ShellExecute(Handle.ToInt32(), "open", Application.StartupPath + Path.DirectorySeparatorChar + "QSRProfile.exe", "YOUR_PROFILE_EDITOR_KEY", Application.StartupPath, SW_SHOWNORMAL);
+                Shell.StartQSRProfileProgram();
 
             }
             catch { }
@@ -2788,7 +2796,7 @@ namespace SyneRio
             }
             else
             {
-                if (!QSLicences.QSLicenceGenerator.LaunchRegistrationApplication())
+                if (!QSLicenceGenerator.LaunchRegistrationApplication())
                 {
                     MessageBox.Show("Unable to launch online registration");
                 }
@@ -2958,7 +2966,7 @@ namespace SyneRio
         {
             try
             {
-                Shell.ShellExecute(Handle.ToInt32(), "open", Application.StartupPath + Path.DirectorySeparatorChar + "QSPProfile.exe", "YOUR_PROFILE_EDITOR_KEY", Application.StartupPath, SW_SHOWNORMAL);
+                Shell.StartQSPProfileProgram();
             }
             catch { }
         }
@@ -2971,7 +2979,7 @@ namespace SyneRio
             try
             {
                 Shell.TerminateRegoApp();
-                Shell.ShellExecute(Handle.ToInt32(), "open", Application.StartupPath + Path.DirectorySeparatorChar + "QSRegistration.exe", "", Application.StartupPath, SW_SHOWNORMAL);
+                Shell.StartRegistrationProgram();
             }
             catch { }
         }
@@ -3134,7 +3142,7 @@ namespace SyneRio
         {
             try
             {
-                Shell.ShellExecute(Handle.ToInt32(), "open", Application.StartupPath + Path.DirectorySeparatorChar + "QSDownloaderProfileEditor.exe", "YOUR_PROFILE_EDITOR_KEY", Application.StartupPath, SW_SHOWNORMAL);
+                Shell.StartQSDownloaderProfileEditorProgram();
             }
             catch { }
         }
@@ -3168,7 +3176,7 @@ namespace SyneRio
                     toolStripSeparatorQueuePopup.Visible = (node == _rootNode) || (node.Parent == _rootNode);
 
                     Point pos = new Point();
-                    GetCursorPos(ref pos);
+                    pos = Cursor.Position;
                     contextMenuStripQueuePopup.Show(pos);
                 }
             }
@@ -3230,7 +3238,7 @@ namespace SyneRio
         {
             try
             {
-                Shell.ShellExecute(Handle.ToInt32(), "open", ConsoleSettings.LogFileName, "", Application.StartupPath, SW_SHOWNORMAL);
+                Shell.StartLogFileViewer();
             }
             catch { }
         }
@@ -3279,7 +3287,7 @@ namespace SyneRio
                     FileItemKeywords keywords = fieldOptions.SelectedItems;
                     grid_view.Columns.Clear();
 
-                    ConsoleSettings.ColumnDisplays.NumberColumns = keywords.Keywords.Count;
+                    ColumnDisplays.NumberColumns = keywords.Keywords.Count;
                     for (int i = 0; i < keywords.Keywords.Count; i++)
                     {
                         KeywordFieldNameAssociation keyword = (KeywordFieldNameAssociation)keywords.Keywords[i];
@@ -3289,8 +3297,8 @@ namespace SyneRio
                         //column we need to add one
                         QueueTreeNode._gridViewFieldKeywords.AddKeyword(keyword);
                         FileListItem.AddGlobalKeyword(keyword);
-                        ConsoleSettings.ColumnDisplays.SetColumnName(i, keyword.Text);
-                        ConsoleSettings.ColumnDisplays.SetIAFColumnName(i, keyword.FieldName);
+                        ColumnDisplays.SetColumnName(i, keyword.Text);
+                        ColumnDisplays.SetIAFColumnName(i, keyword.FieldName);
                     }
 
                     StartFileRefresh(_last_selected_node);
@@ -3384,7 +3392,7 @@ namespace SyneRio
         {
             try
             {
-                Shell.ShellExecute(Handle.ToInt32(), "open", Application.StartupPath + Path.DirectorySeparatorChar + "BugSubmission.exe", "", Application.StartupPath, SW_SHOWNORMAL);
+                Shell.StartBugReporterProgram();
             }
             catch { }        
         }
@@ -3398,7 +3406,7 @@ namespace SyneRio
 
         }
 
-        void addServerToUnlicencedList(LicenceClientManager.RemoteLicenceServer server)
+        void addServerToUnlicencedList(RemoteLicenceServer server)
         {
             ToolStripMenuItem menu_item = new ToolStripMenuItem(server.ToString());
             menu_item.Tag = server;
@@ -3414,14 +3422,14 @@ namespace SyneRio
         void unlicenced_server_menu_Click(object sender, EventArgs e)
         {
             ToolStripMenuItem menu = (ToolStripMenuItem)sender;
-            LicenceClientManager.RemoteLicenceServer server = (LicenceClientManager.RemoteLicenceServer)menu.Tag;
+            RemoteLicenceServer server = (RemoteLicenceServer)menu.Tag;
 
-            LicenceServer.LicenceDatabaseInterface Licence_form = new LicenceServer.LicenceDatabaseInterface(
+            LicenceDatabaseInterface Licence_form = new LicenceDatabaseInterface(
                 LicenceClientManagerInterface.buildMachineId(server.ServerId.CPUId, server.ServerId.BiosSerial, server.ServerId.ComputerName),
                 server.ServerId.HardDriveSerial, server.ServerId.ComputerName);
             Licence_form.ManagerOnly = true;
             Licence_form.LicenceServer = server;
-            Licence_form._delegateLicenceServerPageComplete += new LicenceServer.LicenceDatabaseInterface.delegateLicenceServerPageComplete(licence_form__delegateLicenceServerPageComplete);
+            Licence_form._delegateLicenceServerPageComplete += new LicenceDatabaseInterface.delegateLicenceServerPageComplete(licence_form__delegateLicenceServerPageComplete);
             Licence_form.ShowDialog();
 
             if (!_licence_valid)
@@ -3433,7 +3441,7 @@ namespace SyneRio
         /// <summary>
         /// Once a server's licence page completes, the server is told to reload its licences.
         /// </summary>
-        void licence_form__delegateLicenceServerPageComplete(LicenceClientManager.RemoteLicenceServer server)
+        void licence_form__delegateLicenceServerPageComplete(RemoteLicenceServer server)
         {
             System.Net.IPEndPoint server_end_point = new System.Net.IPEndPoint(server.ServerIpAddress, server.UDPPort);
             string message = LicenceClientManagerInterface.createManagerMessageHeader(LicenceClientManagerInterface.MANAGER_REQUEST.RELOAD_LICENCES);
@@ -3454,7 +3462,7 @@ namespace SyneRio
         /// The whole image list is rebuilt so every icon picks up the new colour. The legend label
         /// and the tree are then refreshed.
         /// </summary>
-        private void changeQueueColour(Label queue, IconImageDriver.FileDueStatus status)
+        private void changeQueueColour(Label queue, FileDueStatus status)
         {
             Color current_colour = IconImageDriver.getIconColour(status);
 
@@ -3463,41 +3471,41 @@ namespace SyneRio
 
             if (colour_dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                ConsoleSettings.FileDueColours.setDueColour((int)status, colour_dlg.Color);
+                FileDueColours.setDueColour((int)status, colour_dlg.Color);
                 reloadImageList();
-                queue.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(status, IconImageDriver.IconType.ClosedFolder)];
+                queue.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(status, IconType.ClosedFolder)];
                 refresToolStripMenuItem_Click(null, null);
             }
         }
 
         private void lblUrgent_Click(object sender, EventArgs e)
         {
-            changeQueueColour(lblUrgent, IconImageDriver.FileDueStatus.imgUrgent);
+            changeQueueColour(lblUrgent, FileDueStatus.imgUrgent);
         }
 
         private void lblOverdue_Click(object sender, EventArgs e)
         {
-            changeQueueColour(lblOverdue, IconImageDriver.FileDueStatus.imgOverdue);
+            changeQueueColour(lblOverdue, FileDueStatus.imgOverdue);
         }
 
         private void lblTime1_Click(object sender, EventArgs e)
         {
-            changeQueueColour(lblTime1, IconImageDriver.FileDueStatus.imgRequired4Hours);
+            changeQueueColour(lblTime1, FileDueStatus.imgRequired4Hours);
         }
 
         private void lblTime2_Click(object sender, EventArgs e)
         {
-            changeQueueColour(lblTime2, IconImageDriver.FileDueStatus.imgRequiredToday);
+            changeQueueColour(lblTime2, FileDueStatus.imgRequiredToday);
         }
 
         private void lblNormal_Click(object sender, EventArgs e)
         {
-            changeQueueColour(lblNormal, IconImageDriver.FileDueStatus.imgNoPriority);
+            changeQueueColour(lblNormal, FileDueStatus.imgNoPriority);
         }
 
         private void lblQueueEmpty_Click(object sender, EventArgs e)
         {
-            changeQueueColour(lblQueueEmpty, IconImageDriver.FileDueStatus.imgQueueEmpty);
+            changeQueueColour(lblQueueEmpty, FileDueStatus.imgQueueEmpty);
         }
 
         /// <summary>
@@ -3511,7 +3519,7 @@ namespace SyneRio
                 try
                 {
                     ToolStripMenuItem menu_item = (ToolStripMenuItem)concurrentLicenceServersToolStripMenuItem.DropDownItems[i];
-                    LicenceClientManager.RemoteLicenceServer server = (LicenceClientManager.RemoteLicenceServer)menu_item.Tag;
+                    RemoteLicenceServer server = (RemoteLicenceServer)menu_item.Tag;
                     menu_item.Text = server.ToString();
                 }
                 catch { }
