@@ -23,8 +23,15 @@ namespace SyneRio.Library.Registry
 		{
 			StringBuilder builder = new StringBuilder(MAX_PATH); 
 			// The return length is not checked; a failure leaves the builder empty and the path
-			// built on it starts with a separator.
-			GetShortPathName(path,builder,MAX_PATH);
+			// built on it starts with a separator. Where kernel32 is not there, the path is used as it is.
+			try
+			{
+				GetShortPathName(path,builder,MAX_PATH);
+			}
+			catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+			{
+				return path;
+			}
 			return builder.ToString();
 		}
 
