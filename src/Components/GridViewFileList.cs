@@ -197,9 +197,7 @@ namespace SyneRio.Components
             {
 
                 string name = col_header.Name;
-                // The cell is addressed by DisplayIndex, so values land in the column's display
-                // position.
-                int col_index = col_header.DisplayIndex;
+                int col_index = col_header.Index;
                 string value_return = "";
 
                 if (name == "FileName")
@@ -237,6 +235,10 @@ namespace SyneRio.Components
                 else if (name == "DateCreated")
                 {
                     value_return = file_item.DateCreated.ToString();
+                }
+                else if (name == "DateCompleted")
+                {
+                    value_return = file_item.DateCompleted == DateTime.MaxValue ? "" : file_item.DateCompleted.ToString();
                 }
                 else
                 {

@@ -93,7 +93,7 @@ namespace SyneRio.Presentation
 			this._eventStopThread = new ManualResetEvent(false);
 			this._eventThreadStopped = new ManualResetEvent(false);
 			this._root = root;
-			this._selected_node = selected_node;
+			this._selected_node = selected_node ?? root;
 			this.txtButtonQueue.Text = this._selected_node.Text;
 			// The queue picker menu is built once from the tree given at construction.
 			MenuItem path_menu = new MenuItem(this._root.Text);
@@ -157,19 +157,58 @@ namespace SyneRio.Presentation
 			}
 		}
 
+		private bool _status_change = false;
+
 		private void status_menu_MenuClicked(int status)
 		{
-			FileListItem.SetObjectStatus(this._dataGridView1.SelectedItems, status);
+			_status_change = true;
+			try
+			{
+				FileListItem.SetObjectStatus(this._dataGridView1.SelectedItems, status);
+			}
+			finally
+			{
+				_status_change = false;
+			}
 		}
 
 		private void _dataGridView1_DragComplete(SearchListDragObject sender, bool success)
 		{
-			if(success)
+			if(success && _status_change)
+			{
+				// The files stayed where they were: their rows are read again.
+				this.RefreshSelectedObjects();
+			}
+			else if(success)
 			{
 				// Rows are removed on the UI thread through Invoke.
 				this.Invoke(this._DelegateRemovedSelectedObjects);
 			}
 
+		}
+
+		private void RefreshSelectedObjects()
+		{
+			foreach(DataGridViewRow row in this._dataGridView1.SelectedRows)
+			{
+				FileListItem item = (FileListItem)row.Tag;
+				// An unlocked or completed file has lost its locked extension.
+				if(!item.FileExists && item.FullPath.ToLower().EndsWith(IAFFileExtensions.LOCKED_EXT))
+				{
+					item.FullPath = item.FullPath.Substring(0, item.FullPath.Length - IAFFileExtensions.LOCKED_EXT.Length) + IAFFileExtensions.IAF_EXT;
+				}
+				item.LoadFieldData();
+				this._dataGridView1.RefreshGridRow(row);
+			}
+		}
+
+		private void btnClear_Click(object sender, EventArgs e)
+		{
+			this.StopThread();
+			this._dataGridView1.Rows.Clear();
+			this.pnlOptions.Controls.Clear();
+			this.pnlOptions.Controls.Add(CreateSearchPanel());
+			this.btnFewer.Enabled = false;
 		}
 
 		private void _directory_menu_MenuClicked(QueueTreeNode node)
@@ -341,9 +380,8 @@ namespace SyneRio.Presentation
 			bool return_value = true;
 			try
 			{
-				// Directories with no direct files are not listed, but their children are still
-				// visited when subfolders are included.
-				if(node.NumberDirectFiles > 0 && !this._cancel)
+				// The folder is read even while its queue is still counting its files.
+				if(!this._cancel)
 				{
 					DirectoryInfo dir = new DirectoryInfo(node.Directory);
 					foreach(FileInfo file in dir.GetFiles(IAFFileExtensions.SearchPattern))
@@ -654,6 +692,7 @@ namespace SyneRio.Presentation
 			this.btnSearch.Text = "Search";
 			this.btnSearch.UseVisualStyleBackColor = true;
 			this.btnSearch.Click += new EventHandler(this.btnSearch_Click);
+			this.btnClear.Click += new EventHandler(this.btnClear_Click);
 			//
 			// btnMatchAny
 			//

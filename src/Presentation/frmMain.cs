@@ -290,6 +290,8 @@ namespace SyneRio.Presentation
             // admin servers menu and the Register menu.
             _licenceServerController._addServerToList += new LicenceServerManagerController.delegateAddServerToList(_licenceServerController__AddServerToList);
             _licenceServerController._addServerToList += new LicenceServerManagerController.delegateAddServerToList(_licenceServerController__AddServerToUnlicencedList);
+            _licenceServerController._udpMessageLog += new delegateLogMessage(_licenceServerController__udpMessageLog);
+            _licenceServerController._udpListener._udpMessageLog += new delegateLogMessage(_udpListener__udpMessageLog);
 
             if (!Directory.Exists(ConsoleSettings.ApplicationDataPath))
             {
@@ -409,7 +411,7 @@ namespace SyneRio.Presentation
 
             QSLicenceGenerator.ProductName = "QSManager";
             QSLicenceGenerator.ProductVersion = "1.0";
-            QSLicenceGenerator.RegistrationAppName = Application.StartupPath + Path.DirectorySeparatorChar + "QSRegistration.exe";
+            QSLicenceGenerator.RegistrationAppName = Shell.CLASS_LIB_REGO_APP_NAME;
 
             QSLicenceGenerator.SetPasskey("YOUR_PASSKEY");
 
@@ -1006,7 +1008,7 @@ namespace SyneRio.Presentation
             foreach (DataGridViewColumn column in row.DataGridView.Columns)
             {
                 string column_name = column.Name;
-                int column_index = column.DisplayIndex;
+                int column_index = column.Index;
                 string element = "";
 
                 if (column_name == "FileName")

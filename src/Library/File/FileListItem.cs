@@ -352,15 +352,15 @@ namespace SyneRio.Library.File
         {
             get
             {
-                // Between 0 and 2 days overdue, only the Hours part is shown. For example, 1 day 5
-                // hours late reads "5 hours ago", and 3 days 2 hours late reads "3 days ago".
+                // Under a day overdue, the hours are shown. For example, 5 hours late reads "5 hours
+                // ago", and 1 day 5 hours late reads "1 days ago".
                 TimeSpan span = DateRequired - DateTime.Now;
                 string result = span.Days.ToString() + " days";
                 if (Urgent)
                     result = "Urgent";
                 else if (DateRequired < DateTime.Now)
                 {
-                    if (span.Days < -1)
+                    if (span.Days <= -1)
                         result = (span.Days * -1).ToString() + " days ago";
                     else
                         result = (span.Hours * -1).ToString() + " hours ago";
@@ -782,7 +782,7 @@ namespace SyneRio.Library.File
                         {
                             bool rename_from_locked = false;
                             // An excellent impromptu workaround for renaming the file to a unlocked file
-                            if ((file.ToLower().EndsWith(".iaf.lok")) && (editor.Status == 1))
+                            if ((file.ToLower().EndsWith(".iaf.lok")) && (new_status != (int)SyneRio.Library.File.Enums.FILE_STATUS.LOCKED))
                             {
                                 rename_from_locked = true;
                                 new_filename = file.Replace(".iaf.lok", ".iaf");

@@ -75,10 +75,6 @@ namespace SyneRio.Library.Installing
 		public static string PatchFilter {get {return "Install Patch (*.exe)|*.exe";}}
 		public static string DefaultPatchExt {get {return ".exe";}}
 
-		/// <summary>
-		/// Kept as a field and appended to, so calling WriteInstall twice on one instance
-		/// accumulates restart flags.
-		/// </summary>
 		private string _installFlags = "";
 		private void WriteInstall (StreamWriter writer)
 		{
@@ -86,8 +82,7 @@ namespace SyneRio.Library.Installing
 			{
 				// Only a silent install sets the base flags. Otherwise the string starts empty and
 				// only the restart flag follows.
-				if (_silent_install)
-					_installFlags = " /passive ";
+				_installFlags = _silent_install ? " /passive " : "";
 
 				// With no patch to follow, the user may restart now. With a patch, restart is held
 				// so the patch runs straight after.

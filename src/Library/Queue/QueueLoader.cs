@@ -84,9 +84,7 @@ namespace SyneRio.Library.Queue
 				bool complete = false;
 				try
 				{
-					// The null case short-circuits only in effect: with a non-logical OR both
-					// sides run, and the NullReferenceException is caught, leaving complete false.
-					complete = (_workerThread == null) | (!_workerThread.IsAlive);
+					complete = (_workerThread == null) || (!_workerThread.IsAlive);
 				}
 				catch
 				{
@@ -217,9 +215,9 @@ namespace SyneRio.Library.Queue
 							return false;
 						}
 
-						// Uses the text after the last backslash as the queue name; for
+						// Uses the text after the last directory separator as the queue name; for
 						// "C:\Q\Typing" that is "Typing".
-						QueueTreeNode directoryNode = new QueueTreeNode(directory.Substring(directory.LastIndexOf('\\') + 1, directory.Length - (directory.LastIndexOf('\\') + 1)), directory, this, _DelegateUpdateTree);
+						QueueTreeNode directoryNode = new QueueTreeNode(directory.Substring(directory.LastIndexOf(Path.DirectorySeparatorChar) + 1, directory.Length - (directory.LastIndexOf(Path.DirectorySeparatorChar) + 1)), directory, this, _DelegateUpdateTree);
 						if (_DelegateAddNode != null) 
 							_DelegateAddNode(parentNode, directoryNode);
 						// ok is overwritten for each subfolder, so only the last subfolder's
@@ -657,12 +655,14 @@ namespace SyneRio.Library.Queue
 					_pathWatcher.Deleted -= new FileSystemEventHandler( _pathWatcher_Deleted );
 					_pathWatcher.Renamed -= new RenamedEventHandler( _pathWatcher_Renamed );
 					_pathWatcher.Created -= new FileSystemEventHandler( _pathWatcher_Created );
+					_pathWatcher.Changed -= new FileSystemEventHandler( _pathWatcher_Changed );
 				}
 				catch {}
 				_pathWatcher.Error += new ErrorEventHandler( _pathWatcher_Error );
 				_pathWatcher.Deleted += new FileSystemEventHandler( _pathWatcher_Deleted );
 				_pathWatcher.Renamed += new RenamedEventHandler( _pathWatcher_Renamed );
 				_pathWatcher.Created += new FileSystemEventHandler( _pathWatcher_Created );
+				_pathWatcher.Changed += new FileSystemEventHandler( _pathWatcher_Changed );
 				// false only walks the children; no load starts until a later call with true.
 				LoadDirectory(false);
 				_pathWatcher.EnableRaisingEvents = true;

@@ -26,12 +26,13 @@ namespace SyneRio.Library.Reporting
 		
 		/// <summary>
 		/// Fills each DateTimeNames keyword's Text by position from the row for record_number.
-		/// Reader column i must match keyword i. With no matching row, the previous file's values
-		/// stay in place. Returns false on any error. The reader is not closed.
+		/// Reader column i must match keyword i. With no matching row, the values are empty. Returns false on any error. The reader is not closed.
 		/// </summary>
 		private bool ReadDateTables (int record_number)
 		{
 			bool rc = false;
+			foreach (KeywordFieldNameAssociation key in _database_info.DateTimeNames.Keywords)
+				key.Text = "";
 
 			try
 			{
@@ -73,12 +74,13 @@ namespace SyneRio.Library.Reporting
 		}
 
 		/// <summary>
-		/// Same as ReadDateTables, but for the IafFields table and FieldNames. Stale values carry
-		/// over when no row is found.
+		/// Same as ReadDateTables, but for the IafFields table and FieldNames.
 		/// </summary>
 		private bool ReadIafFieldTables (int record_number)
 		{
 			bool rc = false;
+			foreach (KeywordFieldNameAssociation key in _database_info.FieldNames.Keywords)
+				key.Text = "";
 
 			try
 			{

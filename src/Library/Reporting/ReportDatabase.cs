@@ -219,9 +219,6 @@ namespace SyneRio.Library.Reporting
                 // the OLE DB connections opened next.
                 if (System.Runtime.InteropServices.Marshal.IsComObject(cat)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cat);
                 success = CreateRelationalTables();
-                // Overwrites the table-creation result, so true is returned even if a table could
-                // not be created.
-                success = true;
             }
             catch (Exception e)
             {

@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Obnozo.IntelligentAudioFile;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SyneRio.Tests
+{
+    /// <summary>Folders, dictation files, settings and dialogs for the tests.</summary>
+    static class TestEnv
+    {
+        public static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "SyneRioTests", Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>A dictation file in the audio-file stand-in's format; fields are name, value pairs.</summary>
+        public static string Dictation(string folder, string name, int status, params string[] fields)
+        {
+            Engine engine = new Engine();
+            string path = Path.Combine(folder, name);
+            engine.CreateVirtualIaf(path);
+            engine.Status = status;
+            engine.SampleRate = 11025;
+            Engine.Fields values = new Engine.Fields(engine);
+            for (int i = 0; i + 1 < fields.Length; i += 2)
+            {
+                values.Add(fields[i], fields[i + 1]);
+            }
+            engine.Save();
+            engine.Close();
+            return path;
+        }
+
+        public static Engine.Fields Read(string path)
+        {
+            Engine engine = new Engine();
+            Assert.True(engine.Open(path), path);
+            return new Engine.Fields(engine);
+        }
+
+        /// <summary>The yyMMdd_HHmm_ prefix for a file due at the given time.</summary>
+        public static string Due(DateTime time, string name)
+        {
+            return time.ToString("yyMMdd_HHmm") + "_" + name;
+        }
+
+        public static void ResetSettings()
+        {
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\Obnozo\QSConsoleManager", false);
+        }
+
+        /// <summary>Pumps messages until the condition holds; false when it never did.</summary>
+        public static bool Pump(Func<bool> until, int milliseconds = 15000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                if (until())
+                {
+                    return true;
+                }
+                System.Threading.Thread.Sleep(20);
+            }
+            return until();
+        }
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            try
+            {
+                return info.Invoke(target, args);
+            }
+            catch (TargetInvocationException err)
+            {
+                throw err.InnerException;
+            }
+        }
+
+        public static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        static Queue<KeyValuePair<string, Action<Form>>> _answers = new Queue<KeyValuePair<string, Action<Form>>>();
+        static Timer _answerer;
+
+        /// <summary>
+        /// Answers the next modal form whose type is named type_name (for example "MessageBoxForm"):
+        /// fill sets it up and closes it with the result it chooses.
+        /// </summary>
+        public static void Answer(string type_name, Action<Form> fill)
+        {
+            _answers.Enqueue(new KeyValuePair<string, Action<Form>>(type_name, fill));
+            if (_answerer == null)
+            {
+                _answerer = new Timer();
+                _answerer.Interval = 50;
+                _answerer.Tick += delegate
+                {
+                    if (_answers.Count == 0)
+                    {
+                        return;
+                    }
+                    foreach (Form form in Application.OpenForms)
+                    {
+                        if (form.Visible && form.GetType().Name == _answers.Peek().Key)
+                        {
+                            _answers.Dequeue().Value(form);
+                            return;
+                        }
+                    }
+                };
+            }
+            _answerer.Start();
+        }
+
+        public static void Answer(string type_name, DialogResult result)
+        {
+            Answer(type_name, delegate(Form form) { form.DialogResult = result; });
+        }
+
+        public static int Unanswered
+        {
+            get { return _answers.Count; }
+        }
+
+        /// <summary>The lines the companion-program stand-in logged since the count given.</summary>
+        public static string[] CompanionLog()
+        {
+            string log = Path.Combine(SyneRio.Library.General.Shell.GetPathForApplicationShell(), "companion.log");
+            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+        }
+    }
+}
