@@ -12,7 +12,7 @@ cp "$runner"/* "$out"/
 rm -f "$out/results.xml"
 export QSLicenceServer=127.0.0.1 MONO_IOMAP=all PATH="$PWD/stubs/Regedit:$PATH"
 unshare -n sh -c 'ip link set lo up; ip route add 255.255.255.255/32 dev lo
-  cd '"$out"' && xvfb-run -a mono xunit.console.exe SyneRio.Tests.dll -noshadow -xml results.xml'
+  cd '"$out"' && xvfb-run -a mono xunit.console.exe SyneRio.Tests.dll -noshadow -appdomains denied -xml results.xml'
 status=$?
 passed=$(grep -o '<assembly [^>]*' "$out/results.xml" 2>/dev/null | grep -o ' passed="[0-9]*"' | grep -o '[0-9]*' || echo 0)
 failed=$(grep -o '<assembly [^>]*' "$out/results.xml" 2>/dev/null | grep -o ' failed="[0-9]*"' | grep -o '[0-9]*' || echo 1)

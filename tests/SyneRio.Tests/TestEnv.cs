@@ -51,14 +51,30 @@ namespace SyneRio.Tests
             return time.ToString("yyMMdd_HHmm") + "_" + name;
         }
 
+        /// <summary>
+        /// Makes the test thread a UI thread like the program's: background workers report back
+        /// through its message loop, not through xunit's context, which would wait for them after
+        /// the test without pumping messages.
+        /// </summary>
+        public static void UiThread()
+        {
+            if (!(System.Threading.SynchronizationContext.Current is WindowsFormsSynchronizationContext))
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            }
+        }
+
         public static void ResetSettings()
         {
+            UiThread();
             Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\Obnozo\QSConsoleManager", false);
+            File.Delete(Path.Combine(SyneRio.Library.ConsoleSetting.ConsoleSettings.ApplicationDataPath, "ConsoleSettings.reg"));
         }
 
         /// <summary>Pumps messages until the condition holds; false when it never did.</summary>
         public static bool Pump(Func<bool> until, int milliseconds = 15000)
         {
+            UiThread();
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
             while (DateTime.Now < end)
             {
@@ -74,6 +90,7 @@ namespace SyneRio.Tests
 
         public static object Call(object target, string method, params object[] args)
         {
+            UiThread();
             MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             try
             {

@@ -105,9 +105,8 @@ namespace SyneRio.Library.General
             string productName = QSLicenceGenerator.ProductName;
             string productVersion = QSLicenceGenerator.ProductVersion;
 
-            // Produces "name" "version" " and the trailing lone quote opens a third, empty
-            // argument.
-            string parm = String.Format("\"{0}\" \"{1}\" \"", productName, productVersion);
+            // Produces "name" "version" "": the third argument is empty.
+            string parm = String.Format("\"{0}\" \"{1}\" \"\"", productName, productVersion);
 
             Shell.StartProcess(Path.Combine(GetPathForApplicationShell(), QSLicenceGenerator.RegistrationAppName), parm);
         }
