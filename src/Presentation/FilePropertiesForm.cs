@@ -72,7 +72,7 @@ namespace SyneRio.Presentation
                         label = column.Text;
                     }
                 }
-                if (!String.IsNullOrEmpty(keyword.Text))
+                if (!String.IsNullOrEmpty(keyword.Text) && lstProperties.Items.Find(label, false).Length == 0)
                 {
                     AddProperty(label, keyword.Text);
                 }
@@ -81,7 +81,9 @@ namespace SyneRio.Presentation
 
         void AddProperty(string name, string value)
         {
-            lstProperties.Items.Add(new ListViewItem(new string[] { name, value }));
+            ListViewItem item = new ListViewItem(new string[] { name, value });
+            item.Name = name;
+            lstProperties.Items.Add(item);
         }
     }
 }

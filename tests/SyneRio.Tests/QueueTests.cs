@@ -6,20 +6,24 @@ using SyneRio.Library.ConsoleSetting;
 using SyneRio.Library.General;
 using SyneRio.Library.General.Enums;
 using SyneRio.Library.Queue;
+using SyneRio.Components;
 using SyneRio.Presentation;
 using Xunit;
 
 namespace SyneRio.Tests
 {
-    /// <summary>Two nested queue folders: Ward holds an overdue file, Ward/Sub one due in three days.</summary>
-    public class QueueTests : IDisposable
+    /// <summary>
+    /// frmMain, unlicensed, with two nested queue folders: Ward holds an overdue file, Ward/Sub one
+    /// due in three days.
+    /// </summary>
+    public class FormTest : IDisposable
     {
-        string _ward;
-        string _sub;
-        frmMain _form;
-        QueueTreeNode _root;
+        protected string _ward;
+        protected string _sub;
+        protected frmMain _form;
+        protected QueueTreeNode _root;
 
-        public QueueTests()
+        public FormTest()
         {
             TestEnv.ResetSettings();
             _ward = Path.Combine(TestEnv.NewFolder(), "Ward");
@@ -37,19 +41,19 @@ namespace SyneRio.Tests
             _form.Close();
         }
 
-        QueueTreeNode Ward { get { return (QueueTreeNode)_root.Nodes[0]; } }
-        QueueTreeNode Sub { get { return (QueueTreeNode)Ward.Nodes[0]; } }
+        protected QueueTreeNode Ward { get { return (QueueTreeNode)_root.Nodes[0]; } }
+        protected QueueTreeNode Sub { get { return (QueueTreeNode)Ward.Nodes[0]; } }
 
         /// <summary>What the Add Typing Queue handler does once the folder is chosen.</summary>
-        void AddQueue()
+        protected void AddQueue()
         {
             TestEnv.Call(_form, "LoadQueuePath", _ward);
             Assert.True(TestEnv.Pump(() => _root.Nodes.Count == 1 && Ward.Nodes.Count == 1 && Ward.Loader.LoadComplete),
-                _root.Nodes.Count + " queues, " + (_root.Nodes.Count > 0 ? Ward.Nodes.Count + " sub-queues " + Ward.Loader.LoadComplete : ""));
-            Assert.True(UntilText(Sub, "Sub - 1") && UntilText(Ward, _ward + " - 1 (1)"));
+                _root.Nodes.Count + " queues");
+            Assert.True(UntilText(Sub, "Sub - 1") && UntilText(Ward, _ward + " - " + Directory.GetFiles(_ward).Length + " (1)"));
         }
 
-        bool UntilText(QueueTreeNode node, string text)
+        protected bool UntilText(QueueTreeNode node, string text)
         {
             return TestEnv.Pump(delegate
             {
@@ -58,6 +62,17 @@ namespace SyneRio.Tests
             });
         }
 
+        /// <summary>Selects the queue as a click in the tree does and waits for its grid.</summary>
+        protected GridViewFileList Select(QueueTreeNode node, int rows)
+        {
+            TestEnv.Get<TreeView>(_form, "DirectorytreeView").SelectedNode = node;
+            Assert.True(TestEnv.Pump(() => node.DataGridView != null && node.DataGridView.Rows.Count == rows));
+            return node.DataGridView;
+        }
+    }
+
+    public class QueueTests : FormTest
+    {
         [Fact]
         public void AddedQueueShowsEachFolderByNameWithCountsAndDueColours()
         {
