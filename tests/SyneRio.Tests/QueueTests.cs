@@ -50,7 +50,8 @@ namespace SyneRio.Tests
             TestEnv.Call(_form, "LoadQueuePath", _ward);
             Assert.True(TestEnv.Pump(() => _root.Nodes.Count == 1 && Ward.Nodes.Count == 1 && Ward.Loader.LoadComplete),
                 _root.Nodes.Count + " queues");
-            Assert.True(UntilText(Sub, "Sub - 1") && UntilText(Ward, _ward + " - " + Directory.GetFiles(_ward).Length + " (1)"));
+            int sub_files = Directory.GetFiles(_sub).Length;
+            Assert.True(UntilText(Sub, "Sub - " + sub_files) && UntilText(Ward, _ward + " - " + Directory.GetFiles(_ward).Length + " (" + sub_files + ")"));
         }
 
         protected bool UntilText(QueueTreeNode node, string text)
