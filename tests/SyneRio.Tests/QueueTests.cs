@@ -150,12 +150,7 @@ namespace SyneRio.Tests
         [Fact]
         public void LegendColourIsChosenStoredAndTintsTheLegendAtStart()
         {
-            TestEnv.Answer("DialogForm", delegate(Form dialog)
-            {
-                ColorDialog colours = (ColorDialog)dialog.GetType().GetField("owner", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialog);
-                colours.Color = Color.Orange;
-                dialog.DialogResult = DialogResult.OK;
-            });
+            TestEnv.AnswerDialog<ColorDialog>(colours => colours.Color = Color.Orange);
             TestEnv.Call(_form, "lblUrgent_Click", null, EventArgs.Empty);
             Assert.Equal(Color.Orange.ToArgb(), FileDueColours.getDueColour((int)FileDueStatus.imgUrgent, Color.Red).ToArgb());
             frmMain next = new frmMain();

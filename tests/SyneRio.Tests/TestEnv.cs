@@ -104,7 +104,14 @@ namespace SyneRio.Tests
 
         public static T Get<T>(object target, string field)
         {
-            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+            for (Type type = target.GetType(); ; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (info != null)
+                {
+                    return (T)info.GetValue(target);
+                }
+            }
         }
 
         static Queue<KeyValuePair<string, Action<Form>>> _answers = new Queue<KeyValuePair<string, Action<Form>>>();
@@ -143,6 +150,27 @@ namespace SyneRio.Tests
         public static void Answer(string type_name, DialogResult result)
         {
             Answer(type_name, delegate(Form form) { form.DialogResult = result; });
+        }
+
+        /// <summary>Answers the next common dialog (file, folder or colour) after setting up its owner.</summary>
+        public static void AnswerDialog<T>(Action<T> choose) where T : CommonDialog
+        {
+            Answer("DialogForm", delegate(Form form)
+            {
+                choose((T)form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
+                form.DialogResult = DialogResult.OK;
+            });
+        }
+
+        /// <summary>Answers the next file dialog: types the path and presses Open or Save.</summary>
+        public static void AnswerFile(string path)
+        {
+            Answer("DialogForm", delegate(Form form)
+            {
+                FileDialog dialog = (FileDialog)form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                Get<ComboBox>(dialog, "fileNameComboBox").Text = path;
+                Get<Button>(dialog, "openSaveButton").PerformClick();
+            });
         }
 
         public static int Unanswered
