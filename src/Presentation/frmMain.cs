@@ -131,6 +131,7 @@ namespace SyneRio.Presentation
             foreach(string filename in Shell.AppNames)
             {
                 path = Application.StartupPath + Path.DirectorySeparatorChar + filename;
+                if (!File.Exists(path)) path = Path.Combine(Shell.GetPathForApplicationShell(), filename);
                 if(File.Exists(path))
                 {
                     fileversion = FileVersionInfo.GetVersionInfo(path);

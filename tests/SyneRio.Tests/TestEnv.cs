@@ -152,6 +152,16 @@ namespace SyneRio.Tests
             Answer(type_name, delegate(Form form) { form.DialogResult = result; });
         }
 
+        /// <summary>Answers the next message box, handing on its text.</summary>
+        public static void AnswerMessage(Action<string> text)
+        {
+            Answer("MessageBoxForm", delegate(Form form)
+            {
+                text(Get<string>(form, "msgbox_text"));
+                form.DialogResult = DialogResult.OK;
+            });
+        }
+
         /// <summary>Answers the next common dialog (file, folder or colour) after setting up its owner.</summary>
         public static void AnswerDialog<T>(Action<T> choose) where T : CommonDialog
         {
