@@ -1,0 +1,121 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using Command_Console;
+using SyneRio.LicenceServerManager;
+using SyneRio.Presentation;
+using Xunit;
+
+namespace SyneRio.Tests
+{
+    /// <summary>
+    /// Two licence-server stand-ins on this machine: one refuses as not registered, one as
+    /// expired. The program starts behind the refused licence.
+    /// </summary>
+    public class LicenceTests : IDisposable
+    {
+        Process[] _servers;
+        frmMain _form;
+        string _expired_message;
+        int _logged;
+
+        static Process Server(int port, string refusal)
+        {
+            string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+                "../../../../stubs/LicenceServerStandIn/bin/LicenceServerStandIn.exe"));
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " " + refusal);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            Process server = Process.Start(start);
+            server.StandardOutput.ReadLine();
+            return server;
+        }
+
+        public LicenceTests()
+        {
+            TestEnv.ResetSettings();
+            _servers = new[] { Server(777, "LICENCE_NOT_REGISTERED"), Server(778, "LICENCE_EXPIRED") };
+            _logged = TestEnv.CompanionLog().Length;
+            TestEnv.AnswerMessage(text => _expired_message = text);
+            _form = new frmMain();
+            _form.Show();
+        }
+
+        public void Dispose()
+        {
+            _form.Close();
+            foreach (Process server in _servers)
+            {
+                server.Kill();
+            }
+        }
+
+        ToolStripMenuItem Menu(string name)
+        {
+            return TestEnv.Get<ToolStripMenuItem>(_form, name);
+        }
+
+        void AssertUnlicensed()
+        {
+            Assert.False(Menu("toolStripMenuItemPaths").Enabled);
+            Assert.False(Menu("searchToolStripMenuItem").Enabled);
+            Assert.False(Menu("toolsAdminMenuItem").Enabled);
+            Assert.False(TestEnv.Get<TreeView>(_form, "DirectorytreeView").Enabled);
+        }
+
+        [Fact]
+        public void RefusedLoginsAreHandledAndTheServerIsListed()
+        {
+            Assert.True(TestEnv.Pump(() => _expired_message != null && Menu("concurrentLicenceServersToolStripMenuItem").DropDownItems.Count == 1
+                && Menu("registerToolStripMenuItem").DropDownItems.Count == 1));
+            Assert.Equal("Your current licence has expired", _expired_message);
+            Assert.False(TestEnv.Get<System.Timers.Timer>(_form, "_licence_poll_timer").Enabled);
+            AssertUnlicensed();
+            Assert.Contains(Dns.GetHostName() + " 127.0.0.1 UDP: 777 TCP:", Menu("concurrentLicenceServersToolStripMenuItem").DropDownItems[0].Text);
+            Assert.Contains("QSRegistration.exe QSManager 1.0 ", TestEnv.CompanionLog().Skip(_logged));
+        }
+
+        [Fact]
+        public void ChosenServerShowsItsLicenceDetails()
+        {
+            ToolStripMenuItem servers = Menu("concurrentLicenceServersToolStripMenuItem");
+            Assert.True(TestEnv.Pump(() => servers.DropDownItems.Count == 1));
+            TestEnv.Call(_form, "concurrentLicenceServersToolStripMenuItem_DropDownOpening", null, EventArgs.Empty);
+            TestEnv.Call(_form, "server_menu_Click", servers.DropDownItems[0], EventArgs.Empty);
+            Form window = Application.OpenForms.Cast<Form>().Single(f => f.Text.StartsWith("Licence Server "));
+            Assert.True(TestEnv.Pump(() => window.Controls[0].Text.Contains("QSManager: 0 licences")));
+            Assert.Contains("Computer: " + Dns.GetHostName(), window.Controls[0].Text);
+            Assert.Contains("Issued: 0", window.Controls[0].Text);
+            window.Close();
+            AssertUnlicensed();
+        }
+
+        [Fact]
+        public void RegistrationIsRefusedFromHelpRegisterAndFromAServer()
+        {
+            string message = null;
+            TestEnv.AnswerMessage(text => message = text);
+            TestEnv.Call(_form, "registerToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.Equal("Unable to launch online registration", message);
+
+            ToolStripMenuItem register = Menu("registerToolStripMenuItem");
+            Assert.True(TestEnv.Pump(() => register.DropDownItems.Count == 1));
+            TestEnv.Answer("LicenceDatabaseInterface", DialogResult.Cancel);
+            TestEnv.Call(_form, "unlicenced_server_menu_Click", register.DropDownItems[0], EventArgs.Empty);
+            Assert.Equal(0, TestEnv.Unanswered);
+            AssertUnlicensed();
+        }
+
+        [Fact]
+        public void LicenceLogHandlersReceiveTheListenersMessages()
+        {
+            Assert.True(TestEnv.Pump(() => Menu("registerToolStripMenuItem").DropDownItems.Count == 1));
+            string log = File.ReadAllText(SyneRio.Library.ConsoleSetting.ConsoleSettings.LogFileName);
+            Assert.Contains("_udpListener__udpMessageLogReceive UDP", log);
+            Assert.Contains("_licenceServerController__udpMessageLogLicence server found", log);
+        }
+    }
+}
