@@ -74,7 +74,8 @@ namespace SyneRio.Tests
             Assert.Equal("Your current licence has expired", _expired_message);
             Assert.False(TestEnv.Get<System.Timers.Timer>(_form, "_licence_poll_timer").Enabled);
             AssertUnlicensed();
-            Assert.Contains(Dns.GetHostName() + " 127.0.0.1 UDP: 777 TCP:", Menu("concurrentLicenceServersToolStripMenuItem").DropDownItems[0].Text);
+            // Both stand-ins report the same machine, so they are one server, listed once.
+            Assert.Matches("^" + Dns.GetHostName() + " 127.0.0.1 UDP: 77[78] TCP:[0-9]+$", Menu("concurrentLicenceServersToolStripMenuItem").DropDownItems[0].Text);
             Assert.Contains("QSRegistration.exe QSManager 1.0 ", TestEnv.CompanionLog().Skip(_logged));
         }
 

@@ -7,6 +7,8 @@ using SyneRio.Components;
 using SyneRio.Library.General;
 using SyneRio.Library.General.Enums;
 using SyneRio.Library.Queue;
+using SyneRio.Library.Search;
+using System.Drawing;
 using Xunit;
 
 namespace SyneRio.Tests
@@ -82,6 +84,23 @@ namespace SyneRio.Tests
             Assert.Equal("2", TestEnv.Read(moved).GetValue("P_NUM_HISTORY"));
             Assert.True(TestEnv.Pump(() => TestEnv.CompanionLog().Skip(logged).Contains("ImfUpdate.exe " + moved)));
             Assert.True(UntilText(Sub, "Sub - 2") && UntilText(Ward, _ward + " - 1 (2)"));
+            Assert.True(TestEnv.Pump(() => _grid.Rows.Count == 1));
+        }
+
+        [Fact]
+        public void RowsDroppedOnAnotherQueueMoveThere()
+        {
+            TreeView tree = TestEnv.Get<TreeView>(_form, "DirectorytreeView");
+            _root.ExpandAll();
+            Application.DoEvents();
+            Rectangle target = Sub.Bounds;
+            Point screen = tree.PointToScreen(new Point(target.Left + 2, target.Top + target.Height / 2));
+            DataObject data = new DataObject(SearchListDragObject.DragFormat, _grid.SelectedItems);
+            DragEventArgs drop = new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.None);
+            Confirm("", DialogResult.OK);
+            TestEnv.Call(_form, "DirectorytreeView_DragDrop", tree, drop);
+            Assert.Equal(0, TestEnv.Unanswered);
+            Assert.True(File.Exists(Path.Combine(_sub, Path.GetFileName(_locked))));
             Assert.True(TestEnv.Pump(() => _grid.Rows.Count == 1));
         }
 

@@ -138,6 +138,20 @@ namespace SyneRio.Tests
         }
 
         [Fact]
+        public void RightClickOpensTheQueueMenuForTheSelectedQueue()
+        {
+            AddQueue();
+            TestEnv.Get<TreeView>(_form, "DirectorytreeView").SelectedNode = Ward;
+            TestEnv.Call(_form, "DirectorytreeView_MouseDown", null, new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+            ContextMenuStrip menu = TestEnv.Get<ContextMenuStrip>(_form, "contextMenuStripQueuePopup");
+            Assert.True(TestEnv.Pump(() => menu.Visible));
+            Assert.Same(Ward, menu.Tag);
+            Assert.True(TestEnv.Get<ToolStripMenuItem>(_form, "deleteQueueToolStripMenuItem").Available);
+            Assert.False(TestEnv.Get<ToolStripMenuItem>(_form, "addQueueToolStripMenuItem").Available);
+            menu.Close();
+        }
+
+        [Fact]
         public void RefreshIntervalIsStoredAndTimesTheTimer()
         {
             ToolStripComboBox interval = TestEnv.Get<ToolStripComboBox>(_form, "UpdateTimetoolStripComboBox");

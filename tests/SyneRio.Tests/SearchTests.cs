@@ -119,6 +119,20 @@ namespace SyneRio.Tests
         }
 
         [Fact]
+        public void MoveToFromResultsMovesTheFilesAndDropsTheirRows()
+        {
+            SearchFilesForm search = Open(Ward);
+            Term(search, 0, "Author", 0, v => v.Text = "smith");
+            Assert.Equal(new[] { "smith.iaf" }, Search(search, false, false));
+            Rows(search).First().Selected = true;
+            TestEnv.Answer("ActionConfirmation", DialogResult.OK);
+            TestEnv.Call(search, "_directory_menu_MenuClicked", Sub);
+            Assert.True(File.Exists(Path.Combine(_sub, "smith.iaf")));
+            Assert.Empty(Rows(search));
+            search.Close();
+        }
+
+        [Fact]
         public void SetStatusOnResultsKeepsTheRowsAndShowsTheNewStatus()
         {
             SearchFilesForm search = Open(Ward);
