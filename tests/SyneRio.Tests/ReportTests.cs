@@ -67,6 +67,17 @@ namespace SyneRio.Tests
             {
                 exportable.SetItemChecked(i, exportable.Items[i].ToString() != "Subject");
             }
+            string choice = Path.Combine(TestEnv.NewFolder(), "choice.exp");
+            TestEnv.AnswerFile(choice);
+            TestEnv.Call(export, "saveExportSettingsToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "DateCreated", "R_Surname" }, File.ReadAllLines(choice).OrderBy(l => l).ToArray());
+            for (int i = 0; i < exportable.Items.Count; i++)
+            {
+                exportable.SetItemChecked(i, false);
+            }
+            TestEnv.AnswerFile(choice);
+            TestEnv.Call(export, "loadExportSettingsToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "Author", "DateCreated" }, exportable.CheckedItems.Cast<object>().Select(i => i.ToString()).OrderBy(t => t).ToArray());
             string csv = Path.Combine(TestEnv.NewFolder(), "export.csv");
             Environment.SetEnvironmentVariable("EXCEL_STANDIN_CSV", csv);
             TestEnv.Call(export, "btnExport_Click", null, EventArgs.Empty);
