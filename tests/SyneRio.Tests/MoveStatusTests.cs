@@ -107,11 +107,14 @@ namespace SyneRio.Tests
         [Fact]
         public void CompletingALockedFileWritesItsStatusAndGivesBackItsName()
         {
+            Confirm("", DialogResult.OK);
+            TestEnv.Call(_form, "status_menu_MenuClicked", 1);
+            Assert.True(File.Exists(_locked));
             Confirm("Done", DialogResult.OK);
             TestEnv.Call(_form, "status_menu_MenuClicked", 2);
             string unlocked = _locked.Substring(0, _locked.Length - ".lok".Length);
             Assert.True(File.Exists(unlocked));
-            Assert.StartsWith("Done\r\nFile status changed to Complete", TestEnv.Read(unlocked).GetValue("H_Text1"));
+            Assert.StartsWith("Done\r\nFile status changed to Complete", TestEnv.Read(unlocked).GetValue("H_Text2"));
             Assert.True(TestEnv.Pump(delegate
             {
                 foreach (DataGridViewRow row in _grid.Rows)
