@@ -42,6 +42,10 @@ namespace SyneRio.Tests
             TestEnv.AnswerMessage(text => _expired_message = text);
             _form = new frmMain();
             _form.Show();
+            // The registration program the start launched has ended before a test looks for it
+            // among the running processes.
+            Assert.True(TestEnv.Pump(() => TestEnv.CompanionLog().Skip(_logged).Any(line => line.StartsWith("QSRegistration.exe"))));
+            TestEnv.Pump(() => false, 1000);
         }
 
         public void Dispose()

@@ -67,6 +67,7 @@ namespace SyneRio.Tests
         public static void ResetSettings()
         {
             UiThread();
+            _answers.Clear();
             Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\Obnozo\QSConsoleManager", false);
             File.Delete(Path.Combine(SyneRio.Library.ConsoleSetting.ConsoleSettings.ApplicationDataPath, "ConsoleSettings.reg"));
         }
