@@ -51,6 +51,14 @@ namespace SyneRio.Tests
             DataGridViewRow late = grid.Rows[0] == smith ? grid.Rows[1] : grid.Rows[0];
             Assert.Equal(IconImageDriver.getIconColour(FileDueStatus.imgOverdue), late.DefaultCellStyle.ForeColor);
 
+            Obnozo.IntelligentAudioFile.Engine rewrite = new Obnozo.IntelligentAudioFile.Engine();
+            rewrite.Open(_smith);
+            new Obnozo.IntelligentAudioFile.Engine.Fields(rewrite).Add("R_Surname", "Smyth");
+            rewrite.Save();
+            rewrite.Close();
+            TestEnv.Call(_form, "refresToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.True(TestEnv.Pump(() => "Smyth".Equals(smith.Cells["R_Surname"].Value)));
+
             TestEnv.Dictation(_ward, "added.iaf", 0);
             Assert.True(TestEnv.Pump(() => grid.Rows.Count == 3));
             File.Delete(_smith);
