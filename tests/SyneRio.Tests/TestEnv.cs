@@ -189,7 +189,7 @@ namespace SyneRio.Tests
             get { return _answers.Count; }
         }
 
-        /// <summary>The lines the companion-program stand-in logged since the count given.</summary>
+        /// <summary>Every line the companion-program stand-in has logged; callers skip the lines they saw before.</summary>
         public static string[] CompanionLog()
         {
             string log = Path.Combine(SyneRio.Library.General.Shell.GetPathForApplicationShell(), "companion.log");
