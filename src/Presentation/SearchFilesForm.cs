@@ -206,6 +206,7 @@ namespace SyneRio.Presentation
 		{
 			this.StopThread();
 			this._dataGridView1.Rows.Clear();
+			this._dataGridView1.Columns.Clear();
 			this.pnlOptions.Controls.Clear();
 			this.pnlOptions.Controls.Add(CreateSearchPanel());
 			this.btnFewer.Enabled = false;

@@ -114,7 +114,8 @@ namespace SyneRio.Tests
             TestEnv.Call(_form, "status_menu_MenuClicked", 2);
             string unlocked = _locked.Substring(0, _locked.Length - ".lok".Length);
             Assert.True(File.Exists(unlocked));
-            Assert.StartsWith("Done\r\nFile status changed to Complete", TestEnv.Read(unlocked).GetValue("H_Text2"));
+            Assert.Equal("Done\r\nFile status changed to Complete\r\nFilename changed from " + _locked + " to " + unlocked + "\r\n",
+                TestEnv.Read(unlocked).GetValue("H_Text2"));
             Assert.True(TestEnv.Pump(delegate
             {
                 foreach (DataGridViewRow row in _grid.Rows)

@@ -114,6 +114,7 @@ namespace SyneRio.Tests
 
             TestEnv.Call(search, "btnClear_Click", null, EventArgs.Empty);
             Assert.Empty(Rows(search));
+            Assert.Empty(TestEnv.Get<GridViewFileList>(search, "_dataGridView1").Columns);
             Assert.Equal(1, TestEnv.Get<Panel>(search, "pnlOptions").Controls.Count);
             search.Close();
         }

@@ -786,7 +786,7 @@ namespace SyneRio.Library.File
                             {
                                 rename_from_locked = true;
                                 new_filename = file.Replace(".iaf.lok", ".iaf");
-                                text += "Filename changed from " + file + " to " + new_filename + "\r\n";
+                                text += "\r\nFilename changed from " + file + " to " + new_filename + "\r\n";
                             }
 
 			                int num_hist = 0;
