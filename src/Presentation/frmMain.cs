@@ -1334,11 +1334,11 @@ namespace SyneRio.Presentation
 
             if (fbd.ShowDialog() == DialogResult.OK)
             {
-                _rootFolder = fbd.SelectedPath;
+                string queue_folder = fbd.SelectedPath;
 
                 ConsoleSettings.SetRegKey("LanQueue", fbd.SelectedPath);
 
-                LoadQueuePath(_rootFolder);
+                LoadQueuePath(queue_folder);
 
                 _rootNode.Expand();
 

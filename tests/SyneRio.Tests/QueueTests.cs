@@ -85,6 +85,17 @@ namespace SyneRio.Tests
         }
 
         [Fact]
+        public void AddTypingQueueListsTheQueueAtItsFirstSelection()
+        {
+            TestEnv.AnswerDialog<FolderBrowserDialog>(folders => folders.SelectedPath = _ward);
+            // Closing asks whether to save the added queue.
+            TestEnv.Answer("MessageBoxForm", DialogResult.No);
+            TestEnv.Call(_form, "toolStripMenuItemSetPath_Click", null, EventArgs.Empty);
+            Assert.True(TestEnv.Pump(() => _root.Nodes.Count == 1));
+            Assert.EndsWith("_late.iaf", (string)Select(Ward, 1).Rows[0].Cells["FileName"].Value);
+        }
+
+        [Fact]
         public void SavedQueuesLoadAtTheNextStart()
         {
             AddQueue();
