@@ -1,6 +1,7 @@
 // Stand-in for the maker's licence library (licence generator, stored licence, registration launcher and
 // the string mixing of stored settings). No licence can be had here: every check refuses, no key is stored,
-// the grace path stays closed and nothing is mixed or unmixed.
+// the grace path stays closed and nothing is mixed or unmixed. The launcher starts the registration program,
+// which is itself a stand-in that registers nothing.
 using System;
 using SyneRio.Library.General;
 
@@ -39,9 +40,18 @@ namespace SyneRio.Library.License
             return (int)REGISTRATION_RESULT.NO_PROFILE;
         }
 
+        /// <summary>Starts RegistrationAppName with the product name and version; false when it cannot be started.</summary>
         public static bool LaunchRegistrationApplication()
         {
-            return false;
+            try
+            {
+                Shell.StartRegistrationProgram();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
     }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using Command_Console;
+using SyneRio.Library.General;
 using SyneRio.LicenceServerManager;
 using SyneRio.Presentation;
 using Xunit;
@@ -99,11 +100,27 @@ namespace SyneRio.Tests
         }
 
         [Fact]
-        public void RegistrationIsRefusedFromHelpRegisterAndFromAServer()
+        public void HelpRegisterStartsTheRegistrationProgramAndAServerRefusesRegistration()
         {
             string message = null;
             TestEnv.AnswerMessage(text => message = text);
+            int logged = TestEnv.CompanionLog().Length;
             TestEnv.Call(_form, "registerToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.True(TestEnv.Pump(() => TestEnv.CompanionLog().Skip(logged).Contains("QSRegistration.exe QSManager 1.0 ")));
+            Assert.Null(message);
+            TestEnv.Pump(() => false, 1000);
+
+            // Without the registration program the message is the answer.
+            string exe = Path.Combine(Shell.GetPathForApplicationShell(), Shell.CLASS_LIB_REGO_APP_NAME);
+            File.Move(exe, exe + ".away");
+            try
+            {
+                TestEnv.Call(_form, "registerToolStripMenuItem_Click", null, EventArgs.Empty);
+            }
+            finally
+            {
+                File.Move(exe + ".away", exe);
+            }
             Assert.Equal("Unable to launch online registration", message);
 
             ToolStripMenuItem register = Menu("registerToolStripMenuItem");
