@@ -133,7 +133,6 @@ namespace SyneRio.Tests
         public void OpenWithOffersRegisteredProductsAndStartsOneWithTheFile()
         {
             string player = Path.Combine(Shell.GetPathForApplicationShell(), "QSPlayer.exe");
-            File.Copy(Path.Combine(Shell.GetPathForApplicationShell(), Shell.IMF_UPDATE_EXE), player, true);
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Obnozo\QSP").SetValue("PATH", player);
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Obnozo\QSR", false);
 
