@@ -61,6 +61,17 @@ namespace SyneRio.Presentation
             FieldLabels.MatterLabel = txtMatter.Text.Trim();
             FieldLabels.DocTypeLabel = txtDocType.Text.Trim();
             FieldLabels.DocNameLabel = txtDocName.Text.Trim();
+            // Saved columns of these fields take the new labels as their captions.
+            string[] fields = { "F_Subject", "F_Matter", "F_DocType", "F_DocName" };
+            string[] labels = { FieldLabels.SubjectLabel, FieldLabels.MatterLabel, FieldLabels.DocTypeLabel, FieldLabels.DocNameLabel };
+            for (int i = 0; i < ColumnDisplays.NumberColumns; i++)
+            {
+                int field = Array.IndexOf(fields, ColumnDisplays.GetColumnIAFFieldName(i));
+                if (field >= 0)
+                {
+                    ColumnDisplays.SetColumnName(i, labels[field]);
+                }
+            }
             DialogResult = DialogResult.OK;
         }
     }

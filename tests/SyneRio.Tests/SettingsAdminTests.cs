@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using SyneRio.Components;
 using SyneRio.Library.ConsoleSetting;
 using SyneRio.Library.File;
+using SyneRio.Library.Queue;
 using SyneRio.Presentation;
 using Xunit;
 
@@ -82,6 +84,12 @@ namespace SyneRio.Tests
         [Fact]
         public void FieldLabelsAreStoredAndNameTheColumnsAndSearchRows()
         {
+            // A saved column choice, as Set File Property Columns stores it.
+            ColumnDisplays.NumberColumns = 2;
+            ColumnDisplays.SetColumnName(0, "Filename");
+            ColumnDisplays.SetIAFColumnName(0, "FileName");
+            ColumnDisplays.SetColumnName(1, FieldLabels.DEFAULT_SUBJECT);
+            ColumnDisplays.SetIAFColumnName(1, "F_Subject");
             TestEnv.Answer("FieldnameSettings", delegate(Form dialog)
             {
                 dialog.Controls.OfType<TextBox>().First(box => box.Text == FieldLabels.DEFAULT_SUBJECT).Text = "Procedure";
@@ -93,6 +101,14 @@ namespace SyneRio.Tests
             Assert.Equal("Procedure", FieldLabels.SubjectLabel);
             Assert.Equal("F_Subject", FileItemKeywords.DefaultKeywords.GetFieldName("Procedure"));
             Assert.Contains("Procedure", SearchFilesForm.CreateSearchPanel().Controls.OfType<ComboBox>().First().Items.Cast<object>().Select(t => t.ToString()));
+
+            _form.Close();
+            _form = new frmMain();
+            _form.Show();
+            _root = TestEnv.Get<QueueTreeNode>(_form, "_rootNode");
+            AddQueue();
+            GridViewFileList grid = Select(Ward, 1);
+            Assert.Equal(new[] { "Filename", "Procedure" }, grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
         }
 
         static void Generate(Form script, string path)
