@@ -113,7 +113,7 @@ namespace SyneRio.Tests
             TestEnv.Call(_form, "SetFilePropertyColumnsToolStripMenuItem_Click", null, EventArgs.Empty);
             Assert.Equal(2, grid.Columns.Count);
             Assert.Equal(2, ColumnDisplays.NumberColumns);
-            Assert.True(TestEnv.Pump(() => "Smith".Equals(Row(grid, Path.GetFileName(_smith)).Cells[1].Value)));
+            Assert.True(TestEnv.Pump(() => "Smith".Equals(Row(grid, Path.GetFileName(_smith))?.Cells[1].Value)));
             grid.Columns[1].Width = 123;
             _form.Close();
 
@@ -126,7 +126,7 @@ namespace SyneRio.Tests
             GridViewFileList again = Select(Ward, 2);
             Assert.Equal(new string[] { "Filename", "Author" }, new string[] { again.Columns[0].HeaderText, again.Columns[1].HeaderText });
             Assert.Equal(123, again.Columns[1].Width);
-            Assert.True(TestEnv.Pump(() => "Smith".Equals(Row(again, Path.GetFileName(_smith)).Cells[1].Value)));
+            Assert.True(TestEnv.Pump(() => "Smith".Equals(Row(again, Path.GetFileName(_smith))?.Cells[1].Value)));
         }
     }
 }
