@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using SyneRio.Library.ConsoleSetting;
+using SyneRio.Library.File;
+using SyneRio.Library.General;
 
 namespace SyneRio.Presentation
 {
@@ -61,15 +63,18 @@ namespace SyneRio.Presentation
             FieldLabels.MatterLabel = txtMatter.Text.Trim();
             FieldLabels.DocTypeLabel = txtDocType.Text.Trim();
             FieldLabels.DocNameLabel = txtDocName.Text.Trim();
-            // Saved columns of these fields take the new labels as their captions.
-            string[] fields = { "F_Subject", "F_Matter", "F_DocType", "F_DocName" };
-            string[] labels = { FieldLabels.SubjectLabel, FieldLabels.MatterLabel, FieldLabels.DocTypeLabel, FieldLabels.DocNameLabel };
-            for (int i = 0; i < ColumnDisplays.NumberColumns; i++)
+            // Saved columns take their captions from the default keywords, which carry the new labels.
+            FileItemKeywords defaults = FileItemKeywords.DefaultKeywords;
+            int num_columns = ColumnDisplays.NumberColumns;
+            for (int i = 0; i < num_columns; i++)
             {
-                int field = Array.IndexOf(fields, ColumnDisplays.GetColumnIAFFieldName(i));
-                if (field >= 0)
+                string field_name = ColumnDisplays.GetColumnIAFFieldName(i);
+                foreach (KeywordFieldNameAssociation keyword in defaults.Keywords)
                 {
-                    ColumnDisplays.SetColumnName(i, labels[field]);
+                    if (keyword.FieldName == field_name)
+                    {
+                        ColumnDisplays.SetColumnName(i, keyword.Text);
+                    }
                 }
             }
             DialogResult = DialogResult.OK;
