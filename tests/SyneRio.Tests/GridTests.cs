@@ -115,14 +115,7 @@ namespace SyneRio.Tests
             Assert.Equal(2, ColumnDisplays.NumberColumns);
             Assert.True(TestEnv.Pump(() => "Smith".Equals(Row(grid, Path.GetFileName(_smith))?.Cells[1].Value)));
             grid.Columns[1].Width = 123;
-            _form.Close();
-
-            frmMain next = new frmMain();
-            next.Show();
-            _form = next;
-            _root = TestEnv.Get<QueueTreeNode>(next, "_rootNode");
-            TestEnv.Call(next, "LoadQueuePath", _ward);
-            Assert.True(TestEnv.Pump(() => _root.Nodes.Count == 1 && Ward.Loader.LoadComplete));
+            Restart();
             GridViewFileList again = Select(Ward, 2);
             Assert.Equal(new string[] { "Filename", "Author" }, new string[] { again.Columns[0].HeaderText, again.Columns[1].HeaderText });
             Assert.Equal(123, again.Columns[1].Width);

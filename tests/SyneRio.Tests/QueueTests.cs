@@ -54,6 +54,16 @@ namespace SyneRio.Tests
             Assert.True(UntilText(Sub, "Sub - " + sub_files) && UntilText(Ward, _ward + " - " + Directory.GetFiles(_ward).Length + " (" + sub_files + ")"));
         }
 
+        /// <summary>Closes the program, starts it again and adds the queue.</summary>
+        protected void Restart()
+        {
+            _form.Close();
+            _form = new frmMain();
+            _form.Show();
+            _root = TestEnv.Get<QueueTreeNode>(_form, "_rootNode");
+            AddQueue();
+        }
+
         protected bool UntilText(QueueTreeNode node, string text)
         {
             return TestEnv.Pump(delegate

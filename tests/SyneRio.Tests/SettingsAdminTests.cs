@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using SyneRio.Components;
 using SyneRio.Library.ConsoleSetting;
 using SyneRio.Library.File;
-using SyneRio.Library.Queue;
 using SyneRio.Presentation;
 using Xunit;
 
@@ -102,11 +101,7 @@ namespace SyneRio.Tests
             Assert.Equal("F_Subject", FileItemKeywords.DefaultKeywords.GetFieldName("Procedure"));
             Assert.Contains("Procedure", SearchFilesForm.CreateSearchPanel().Controls.OfType<ComboBox>().First().Items.Cast<object>().Select(t => t.ToString()));
 
-            _form.Close();
-            _form = new frmMain();
-            _form.Show();
-            _root = TestEnv.Get<QueueTreeNode>(_form, "_rootNode");
-            AddQueue();
+            Restart();
             GridViewFileList grid = Select(Ward, 1);
             Assert.Equal(new[] { "Filename", "Procedure" }, grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
         }
