@@ -101,7 +101,8 @@ namespace SyneRio.Tests
             // Closing asks whether to save the added queue.
             TestEnv.Answer("MessageBoxForm", DialogResult.No);
             TestEnv.Call(_form, "toolStripMenuItemSetPath_Click", null, EventArgs.Empty);
-            Assert.True(TestEnv.Pump(() => _root.Nodes.Count == 1));
+            // A user clicks once the queue shows its counts.
+            Assert.True(TestEnv.Pump(() => _root.Nodes.Count == 1) && UntilText(Ward, _ward + " - " + Directory.GetFiles(_ward).Length + " (" + Directory.GetFiles(_sub).Length + ")"));
             Assert.EndsWith("_late.iaf", (string)Select(Ward, 1).Rows[0].Cells["FileName"].Value);
         }
 
