@@ -48,6 +48,12 @@ namespace SyneRio.Tests
         protected void AddQueue()
         {
             TestEnv.Call(_form, "LoadQueuePath", _ward);
+            UntilCounts();
+        }
+
+        /// <summary>Waits until the added queue is loaded and shows its counts, as a user sees it before a click.</summary>
+        protected void UntilCounts()
+        {
             Assert.True(TestEnv.Pump(() => _root.Nodes.Count == 1 && Ward.Nodes.Count == 1 && Ward.Loader.LoadComplete),
                 _root.Nodes.Count + " queues");
             int sub_files = Directory.GetFiles(_sub).Length;
@@ -101,8 +107,7 @@ namespace SyneRio.Tests
             // Closing asks whether to save the added queue.
             TestEnv.Answer("MessageBoxForm", DialogResult.No);
             TestEnv.Call(_form, "toolStripMenuItemSetPath_Click", null, EventArgs.Empty);
-            // A user clicks once the queue shows its counts.
-            Assert.True(TestEnv.Pump(() => _root.Nodes.Count == 1) && UntilText(Ward, _ward + " - " + Directory.GetFiles(_ward).Length + " (" + Directory.GetFiles(_sub).Length + ")"));
+            UntilCounts();
             Assert.EndsWith("_late.iaf", (string)Select(Ward, 1).Rows[0].Cells["FileName"].Value);
         }
 
