@@ -99,6 +99,7 @@ namespace SyneRio
                 {
                     database_info.AddSearchTerm(ExtractSearchTerm(reader));
                 }
+                reader.Close();
                 command = null;
                 reader = null;
 
@@ -111,6 +112,7 @@ namespace SyneRio
                     {
                         database_info.FieldNames.AddKeyword(ExtractKeyword(reader));
                     }
+                    reader.Close();
                     command = null;
                     reader = null;
                 }
@@ -125,6 +127,7 @@ namespace SyneRio
                     {
                         database_info.DateTimeNames.AddKeyword(ExtractKeyword(reader));
                     }
+                    reader.Close();
                     command = null;
                     reader = null;
                 }
@@ -142,6 +145,7 @@ namespace SyneRio
                     {
                         count++;
                     }
+                    reader.Close();
                     database_info.NumFiles = count;
                 }
                 catch (Exception e)
@@ -202,10 +206,7 @@ namespace SyneRio
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(cat);
                 cat = null;
 
-                // The table result is overwritten on the next line, so success is reported once
-                // the file exists even if a table failed.
                 db_created = CreateRelationalTables();
-                db_created = true;
             }
             catch (Exception e)
             {
@@ -431,6 +432,7 @@ namespace SyneRio
                         }
                     }
                 }
+                reader.Close();
                 command = null;
                 reader = null;
             }

@@ -1,11 +1,15 @@
 using System;
+using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using SyneRio.Components;
 using SyneRio.Library.ConsoleSetting;
 using SyneRio.Library.DatabaseTables;
+using SyneRio.Library.File;
 using SyneRio.Library.Reporting;
+using SyneRio.Library.Search;
 using SyneRio.Presentation;
 using Xunit;
 
@@ -89,6 +93,37 @@ namespace SyneRio.Tests
             Assert.Equal("\"Filename\",\"DateCreated\",\"Author\"", lines[0]);
             Assert.Equal(new[] { "\"a\",\"" + new DateTime(2024, 1, 10, 9, 0, 0) + "\",\"Smith\"", "\"c\",\"" + new DateTime(2024, 1, 12, 9, 0, 0) + "\",\"Smithers\"" },
                 lines.Skip(1).OrderBy(l => l).ToArray());
+        }
+    
+
+        [Fact]
+        public void DatesAreStoredUnderACultureWithADecimalComma()
+        {
+            string folder = TestEnv.NewFolder();
+            string file = TestEnv.Dictation(folder, "a.imf", 0, "R_Surname", "Smith", "D_Created", "2024-01-10", "T_Created", "09:30:00");
+            FileItemFieldSearchTerm author = new FileItemFieldSearchTerm("R_Surname", "Author", "R_Surname");
+            author.ConditionControl.Text = "smith";
+            author.SelectedOperator = author.SearchOperators[2];
+            string database = Path.Combine(folder, "dates.mdb");
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ReportDatabase report = new ReportDatabase(database);
+                Assert.True(report.CreateDatabase(new ArrayList { author }, new FileItemKeywords(), new FileItemKeywords(), true, ""));
+                Assert.True(report.QueryAddFile(file));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+            JetOleDb.OleDbConnection connection = new JetOleDb.OleDbConnection("Data Source=" + database);
+            connection.Open();
+            JetOleDb.OleDbDataReader dates = new JetOleDb.OleDbCommand("SELECT DateCreated FROM IafDatesAndTimes", connection).ExecuteReader();
+            Assert.True(dates.Read());
+            Assert.Equal(new DateTime(2024, 1, 10, 9, 30, 0), dates.GetValue(0));
+            dates.Close();
+            connection.Close();
         }
     }
 }

@@ -8,6 +8,7 @@ using JetOleDb;
 using SyneRio.Library.DatabaseTables;
 using SyneRio.Library.DataBaseTables;
 using System.Threading;
+using System.Globalization;
 using SyneRio.Library.General;
 using SyneRio.Library.Search;
 
@@ -85,8 +86,8 @@ namespace SyneRio.Library.Reporting
                 {
                     db_info.AddSearchTerm(ExtractSearchTerm(reader));
                 }
-                // The reader is dropped without being closed; the next command on the same
-                // connection depends on the provider allowing that.
+                // The reader is closed before the next command on the same connection.
+                reader.Close();
                 reader = null;
 
                 //Get the names and left sentence work for the field columns.
@@ -103,6 +104,7 @@ namespace SyneRio.Library.Reporting
                         // empty.
                         db_info.FieldNames.AddKeyword(ExtractKeyword( reader ));
                     }
+                    reader.Close();
                     reader = null;
                 }
                 catch
@@ -122,6 +124,7 @@ namespace SyneRio.Library.Reporting
                     {
                         db_info.DateTimeNames.AddKeyword(ExtractKeyword(reader));
                     }
+                    reader.Close();
                     reader = null;
                 }
                 catch
@@ -144,6 +147,7 @@ namespace SyneRio.Library.Reporting
                     {
                         num_files++;
                     }
+                    reader.Close();
                     db_info.NumFiles = num_files;
 
                 }
@@ -348,14 +352,14 @@ namespace SyneRio.Library.Reporting
             bool success = false;
             try
             {
-                //Insert date and time
+                //Insert date and time; numbers are written with a decimal point whatever the culture.
                 string  sql = "INSERT INTO IafDatesAndTimes(DateCreated,DateSent,DateCompleted,AudioDuration,PlayerTime,RecorderTime,FileReference) VALUES (" +
-                    list_item.DateCreated.ToOADate().ToString() + ", " +
-                    list_item.DateSent.ToOADate().ToString() + ", " +
-                    list_item.DateCompleted.ToOADate().ToString()+", "+
-                list_item.AudioDuration.TotalSeconds.ToString() + ", "+
-                    list_item.PlayerBillableTime.TotalSeconds.ToString() + ", "+
-                    list_item.AuthorBillableTime.TotalSeconds.ToString() + ", "+
+                    list_item.DateCreated.ToOADate().ToString(CultureInfo.InvariantCulture) + ", " +
+                    list_item.DateSent.ToOADate().ToString(CultureInfo.InvariantCulture) + ", " +
+                    list_item.DateCompleted.ToOADate().ToString(CultureInfo.InvariantCulture)+", "+
+                list_item.AudioDuration.TotalSeconds.ToString(CultureInfo.InvariantCulture) + ", "+
+                    list_item.PlayerBillableTime.TotalSeconds.ToString(CultureInfo.InvariantCulture) + ", "+
+                    list_item.AuthorBillableTime.TotalSeconds.ToString(CultureInfo.InvariantCulture) + ", "+
                     record_index + ")";
                 OleDbCommand obj_Command = new OleDbCommand(sql, obj_Connection);
                 obj_Command.ExecuteNonQuery();
@@ -394,7 +398,7 @@ namespace SyneRio.Library.Reporting
                             field_values += ", ?";
                             // Values are sent as positional parameters; OLE DB ignores the "@p"
                             // names and relies on their order matching the column list.
-                            obj_Command.Parameters.AddWithValue("@p" + i, list_item.GetKeywordValue(field_name).Replace("'", ""));
+                            obj_Command.Parameters.AddWithValue("@p" + i, list_item.GetKeywordValue(field_name));
                             // Field names are concatenated straight into the SQL, so they must be
                             // valid Jet column identifiers.
                             field_names += ", " + field_name;
@@ -472,6 +476,7 @@ namespace SyneRio.Library.Reporting
                             }
                     }
                 }
+                reader.Close();
                 reader = null;
             }
             catch
