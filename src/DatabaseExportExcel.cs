@@ -29,11 +29,13 @@ namespace SyneRio
 		/// <summary>
 		/// Sets Text on each DateTimeNames entry from the IafDatesAndTimes row for record_number.
 		/// Reader columns map to entries by position, so the SELECT order must match the list
-		/// order. Any exception makes this return false.
+		/// order. With no matching row the values are empty. Any exception makes this return false.
 		/// </summary>
 		private bool ReadDateTables(int record_number)
 		{
 			bool result = false;
+			foreach (KeywordFieldNameAssociation keyword in _database_info.DateTimeNames.Keywords)
+				keyword.Text = "";
 
 			try
 			{
@@ -66,6 +68,7 @@ namespace SyneRio
 				
 					}
 				}
+				rdr.Close();
 
 				result = true; 
 
@@ -83,6 +86,8 @@ namespace SyneRio
 		private bool ReadIafFieldTables(int record_number)
 		{
 			bool result = false;
+			foreach (KeywordFieldNameAssociation keyword in _database_info.FieldNames.Keywords)
+				keyword.Text = "";
 
 			try
 			{
@@ -115,6 +120,7 @@ namespace SyneRio
 
 					}
 				}
+				rdr.Close();
 
 				result = true;
 
@@ -261,19 +267,21 @@ namespace SyneRio
 						current_col += _database_info.FieldNames.Keywords.Count;
 						
 						// After the first file _current_row is 2, since row 1 holds the headings.
-						UpdateProgress(_current_row, _database_info.NumFiles);
+						UpdateProgress(_current_row - 1, _database_info.NumFiles);
 					}
 
-
+					rdr.Close();
 					_obj_Connection.Close();
 				}
 
-
+				result = true;
 			}
 
-			catch 
+			catch (Exception e)
 			{
-				
+				if (_obj_Connection != null)
+					_obj_Connection.Close();
+				System.Windows.Forms.MessageBox.Show(e.Message);
 			}
 		
 			return result;

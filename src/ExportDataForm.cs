@@ -537,9 +537,16 @@ namespace SyneRio
         {
             _exporter.ExportDatabase();
             // The event is set before the Invoke so StopThread, polling on the UI thread, sees the
-            // export as ended without waiting for ThreadFinished to be dispatched.
+            // export as ended without waiting for ThreadFinished to be dispatched. The form may
+            // then be closed and disposed before the Invoke, which is ignored as for progress.
             _eventThreadStopped.Set();
-            this.Invoke(_DelegateThreadFinished);
+            try
+            {
+                this.Invoke(_DelegateThreadFinished);
+            }
+            catch
+            {
+            }
         }
 
 

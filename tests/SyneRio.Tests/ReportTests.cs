@@ -93,6 +93,15 @@ namespace SyneRio.Tests
             Assert.Equal("\"Filename\",\"DateCreated\",\"Author\"", lines[0]);
             Assert.Equal(new[] { "\"a\",\"" + new DateTime(2024, 1, 10, 9, 0, 0) + "\",\"Smith\"", "\"c\",\"" + new DateTime(2024, 1, 12, 9, 0, 0) + "\",\"Smithers\"" },
                 lines.Skip(1).OrderBy(l => l).ToArray());
+
+            // The exporter reports success and counts the files written, the last being the total.
+            Environment.SetEnvironmentVariable("EXCEL_STANDIN_CSV", csv);
+            DatabaseExportExcel exporter = new DatabaseExportExcel(database, new FileItemKeywords());
+            int[] progress = null;
+            exporter._DelegateNumberProcessed += delegate(int current, int total) { progress = new[] { current, total }; };
+            Assert.True(exporter.ExportDatabase());
+            Assert.Equal(new[] { 2, 2 }, progress);
+            Environment.SetEnvironmentVariable("EXCEL_STANDIN_CSV", null);
         }
     
 

@@ -26,7 +26,7 @@ namespace SyneRio.Library.Reporting
 		
 		/// <summary>
 		/// Fills each DateTimeNames keyword's Text by position from the row for record_number.
-		/// Reader column i must match keyword i. With no matching row, the values are empty. Returns false on any error. The reader is not closed.
+		/// Reader column i must match keyword i. With no matching row, the values are empty. Returns false on any error.
 		/// </summary>
 		private bool ReadDateTables (int record_number)
 		{
@@ -66,6 +66,7 @@ namespace SyneRio.Library.Reporting
 						key.Text = val.ToString();
 					}
 				}
+				myOleDbDataReader.Close();
 				rc = true;
 			}
 			catch 
@@ -112,6 +113,7 @@ namespace SyneRio.Library.Reporting
 						key.Text = val.ToString();
 					}
 				}
+				myOleDbDataReader.Close();
 				rc = true;
 			}
 			catch 
@@ -120,8 +122,8 @@ namespace SyneRio.Library.Reporting
 		}
 
 		/// <summary>
-		/// Always returns false, and all errors are swallowed. Setting _cancel from progress
-		/// handling stops the loop after the current row.
+		/// Returns true once the export has run; an error is shown and false returned. Setting
+		/// _cancel from progress handling stops the loop after the current row.
 		/// </summary>
 		public override bool ExportDatabase()
 		{
@@ -230,16 +232,20 @@ namespace SyneRio.Library.Reporting
 						}
 						field += _database_info.FieldNames.Keywords.Count;
 
-						// Progress compares the row number with NumFiles, so the header row makes
-						// it run one ahead.
-						UpdateProgress (_current_row, _database_info.NumFiles);
+						// Progress counts the files written, so the header row is left out.
+						UpdateProgress (_current_row - 1, _database_info.NumFiles);
 
 					}
+					myOleDbDataReader.Close();
 					_obj_Connection.Close ();
 				}
+				rc = true;
 			}
-			catch
+			catch (System.Exception e)
 			{
+				if (_obj_Connection != null)
+					_obj_Connection.Close();
+				System.Windows.Forms.MessageBox.Show(e.Message);
 			}
 
 			return rc;
