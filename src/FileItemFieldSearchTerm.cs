@@ -17,7 +17,7 @@ namespace SyneRio
 		};
 
 		private string _field_name;
-		private string _field_value;
+		private string _field_value = "";
 
 		TextBox _user_value = new TextBox();
 

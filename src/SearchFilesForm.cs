@@ -134,6 +134,7 @@ namespace SyneRio
             btnClear.TabIndex = 1;
             btnClear.Text = "Clear";
             btnClear.UseVisualStyleBackColor = true;
+            btnClear.Click += new System.EventHandler(btnClear_Click);
             // 
             // btnSearch
             // 
@@ -778,6 +779,15 @@ namespace SyneRio
             // remains.
             pnlOptions.Controls.RemoveAt(pnlOptions.Controls.Count - 1);
             btnFewer.Enabled = pnlOptions.Controls.Count > 1;
+        }
+        private void btnClear_Click(object sender, EventArgs e)
+        {
+            StopThread();
+            _dataGridView1.Rows.Clear();
+            _dataGridView1.Columns.Clear();
+            pnlOptions.Controls.Clear();
+            pnlOptions.Controls.Add(CreateSearchPanel());
+            btnFewer.Enabled = false;
         }
         private void cmdClose_Click(object sender, EventArgs e)
         {
