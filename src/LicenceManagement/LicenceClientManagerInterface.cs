@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Management;
 using System.Reflection;
 
@@ -210,8 +211,7 @@ namespace SyneRio.LicenceServerManager
             }
 
             /// <summary>
-            /// Mixes in the hard drive serial, but CompareTo ignores it. Two details that compare
-            /// equal can therefore have different hash codes.
+            /// Made of the same values that CompareTo compares.
             /// </summary>
             public override int GetHashCode()
             {
@@ -220,7 +220,6 @@ namespace SyneRio.LicenceServerManager
                 hash = hash * 29 + _computer_name.GetHashCode();
                 hash = hash * 29 + _cpu_id.GetHashCode();
                 hash = hash * 29 + _bios_serial.GetHashCode();
-                hash = hash * 29 + _hard_drive_serial.GetHashCode();
 
                 return hash;
             }
@@ -267,9 +266,8 @@ namespace SyneRio.LicenceServerManager
                         switch (attribute)
                         {
                             case STARTUP_TIME:
-                                // DateTime.Parse uses the current culture. A date written in
-                                // another culture's format can throw, and that also returns null.
-                                server_info._start_time = DateTime.Parse(value);
+                                // Read as dateTimeToString writes it, whatever the current culture.
+                                server_info._start_time = DateTime.Parse(value, CultureInfo.InvariantCulture);
                                 break;
                             case APP_VERSION:
                                 server_info._app_version = value;
@@ -281,7 +279,7 @@ namespace SyneRio.LicenceServerManager
                                 server_info._bios_serial = value;
                                 break;
                             case CURRENT_TIME:
-                                server_info._last_response_time = DateTime.Parse(value);
+                                server_info._last_response_time = DateTime.Parse(value, CultureInfo.InvariantCulture);
                                 break;
                             case COMPUTER_NAME:
                                 server_info._computer_name = value;
@@ -300,6 +298,7 @@ namespace SyneRio.LicenceServerManager
                 }
                 catch (Exception)
                 {
+                    result_details = null;
                 }
                 return result_details;
             }
@@ -368,9 +367,9 @@ namespace SyneRio.LicenceServerManager
 
         public static string dateTimeToString(DateTime time)
         {
-            // Two-digit year and abbreviated month name, for example "3-Mar-24 14:05:09". The
-            // month name depends on the current culture.
-            return time.ToString("d-MMM-yy HH:mm:ss");
+            // Two-digit year and abbreviated month name, for example "3-Mar-24 14:05:09", in the
+            // invariant culture so that any machine reads it.
+            return time.ToString("d-MMM-yy HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public static int[] ServerUDPPorts

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace SyneRio.LicenceServerManager
@@ -93,7 +94,6 @@ namespace SyneRio.LicenceServerManager
 			int sum = unchecked(hash * 29 + _computer_name.GetHashCode());
 			sum = unchecked(sum * 29 + _cpu_id.GetHashCode());
 			sum = unchecked(sum * 29 + _bios_serial.GetHashCode());
-			sum = unchecked(sum * 29 + _hard_drive_serial.GetHashCode());
 			return sum;
 		}
 
@@ -140,7 +140,7 @@ namespace SyneRio.LicenceServerManager
 					switch (element_name)
 					{
 						case STARTUP_TIME:
-							d._start_time = DateTime.Parse(element_value);
+							d._start_time = DateTime.Parse(element_value, CultureInfo.InvariantCulture);
 							break;
 						case APP_VERSION:
 							d._app_version = element_value;
@@ -152,7 +152,7 @@ namespace SyneRio.LicenceServerManager
 							d._bios_serial = element_value;
 							break;
 						case CURRENT_TIME:
-							d._last_response_time = DateTime.Parse(element_value);
+							d._last_response_time = DateTime.Parse(element_value, CultureInfo.InvariantCulture);
 							break;
 						case COMPUTER_NAME:
 							d._computer_name = element_value;
@@ -168,7 +168,9 @@ namespace SyneRio.LicenceServerManager
 				}
 			}
 			catch (Exception)
-			{ } // we'll return null if this fails.
+			{
+				returnVal = null; // we'll return null if this fails.
+			}
 
 			return returnVal;
 		}

@@ -47,16 +47,16 @@ namespace SyneRio.LicenceServerManager
 				try
 				{
 					_ipEndPoint = new IPEndPoint( address, port );
-					_clientSocket.BeginConnect( _ipEndPoint, new AsyncCallback(OnConnect), null );
-					// Status is set after BeginConnect returns, so a fast OnConnect on another
-					// thread can set CONNECTED before this line sets CONNECTING.
+					// Status is set before BeginConnect, so a fast OnConnect on another thread sets
+					// CONNECTED after it.
 					_connect_status = CONNECT_STATUS.CONNECTING;
+					_clientSocket.BeginConnect( _ipEndPoint, new AsyncCallback(OnConnect), null );
 					started = true;
 				}
 				catch ( Exception e )
 				{
 					if ( _udpMessageLog != null )
-						_udpMessageLog( "TCP Client Connect error " + _ipEndPoint.Address.ToString() +" Port "+_ipEndPoint.Port.ToString()+" "+  e.Message );
+						_udpMessageLog( "TCP Client Connect error " + address +" Port "+port+" "+  e.Message );
 				}
 			}
 			return started;
@@ -120,10 +120,11 @@ namespace SyneRio.LicenceServerManager
 		{
 			try
 			{
-				// The byte count from EndReceive is dropped, so handlers get the whole 65536-byte
-				// buffer with zeros after the data; a zero-length read (peer closed) still raises
-				// the event and posts another receive.
-				_clientSocket.EndReceive( ar );
+				// Handlers get the whole 65536-byte buffer with zeros after the data, which marks
+				// the end of a message for them. A zero-length read means the peer closed: no
+				// event is raised and no receive is posted.
+				if ( _clientSocket.EndReceive( ar ) == 0 )
+					return;
 				if ( _dataReceived != null )
 					_dataReceived( _byteData );
 				if ( _udpMessageLog != null )

@@ -1,8 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Windows.Forms;
 using Command_Console;
 using SyneRio.Library.General;
@@ -138,6 +141,55 @@ namespace SyneRio.Tests
             string log = File.ReadAllText(SyneRio.Library.ConsoleSetting.ConsoleSettings.LogFileName);
             Assert.Contains("_udpListener__udpMessageLogReceive UDP", log);
             Assert.Contains("_licenceServerController__udpMessageLogLicence server found", log);
+        }
+    }
+
+    /// <summary>The manager's link to a licence server: its replies and its TCP connection.</summary>
+    public class LicenceLinkTests
+    {
+        [Fact]
+        public void ServerRepliesAreReadInAnyCultureAndABadReplyAddsNoServer()
+        {
+            LicenceServerManagerController controller = new LicenceServerManagerController();
+            RemoteLicenceServer found = null;
+            controller._addServerToList += delegate(RemoteLicenceServer server) { found = server; };
+            IPEndPoint endpoint = new IPEndPoint(IPAddress.Loopback, 777);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("3-Dec-26 14:05:09", LicenceClientManagerInterface.dateTimeToString(new DateTime(2026, 12, 3, 14, 5, 9)));
+                TestEnv.Call(controller, "serverReply", endpoint, "777 QsLicenceServer <qslicenceserver><serverinfo><computername>A</computername>"
+                    + "<startuptime>3-Dec-26 14:05:09</startuptime><port>5000</port></serverinfo></qslicenceserver>");
+                Assert.Equal(5000, found.ServerId.TCPPPort);
+                found = null;
+                TestEnv.Call(controller, "serverReply", endpoint, "777 QsLicenceServer <qslicenceserver><serverinfo><computername>B</computername>"
+                    + "<port>none</port></serverinfo></qslicenceserver>");
+                Assert.Null(found);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AClosedConnectionEndsTheReceiving()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            TCPClient client = new TCPClient();
+            int received = 0;
+            client._dataReceived += delegate(byte[] data) { Interlocked.Increment(ref received); };
+            Assert.True(client.connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port));
+            Socket server = listener.AcceptSocket();
+            server.Send(System.Text.Encoding.ASCII.GetBytes("<?xml version=\"1.0\"?><qslicenceserver/>"));
+            Thread.Sleep(200);
+            server.Close();
+            listener.Stop();
+            Thread.Sleep(500);
+            Assert.Equal(1, received);
+            Assert.False(client.IsStillConnected);
         }
     }
 }
