@@ -118,13 +118,8 @@ namespace SyneRio
         {
             if (_doInstall)
             {
-                if (_silent_install)
-                {
-                    // Assignment rather than append, so a non-silent install starts from the field
-                    // value left by any earlier call; calling WriteInstall twice on one object
-                    // would append restart flags again.
-                    _installFlags = " /passive ";
-                }
+                // Set afresh on each call, so flags never carry over from an earlier script.
+                _installFlags = _silent_install ? " /passive " : "";
                 // With a patch to follow, the MSI must not restart the machine, or the patch step
                 // would never run; only a lone install may prompt for a restart.
                 if (String.IsNullOrEmpty(_patchName))
@@ -409,9 +404,9 @@ namespace SyneRio
         {
             Object val = default_value;
 
-            // CreateSubKey opens the branch, creating it if missing, so reading needs write access
-            // to HKLM; a failure here throws outside the try.
-            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(REG_BRANCH);
+            // Opened for reading only, so no write access to HKLM is needed; a missing branch gives
+            // the default.
+            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(REG_BRANCH);
             try
             {
                 val = key.GetValue(reg_key_name);
@@ -426,7 +421,8 @@ namespace SyneRio
             {
                 val = default_value;
             }
-            key.Close();
+            if (key != null)
+                key.Close();
 
             return val;
         }

@@ -55,13 +55,11 @@ namespace SyneRio
         {
             string path = "";
             string reg_key_name = GetProductRegKey(product_type);
-            // Always true because the prefix is never empty, so the key is always opened or
-            // created.
+            // Always true because the prefix is never empty, so the key is always opened.
             if (reg_key_name != "")
             {
-                // CreateSubKey creates the key if absent, so a missing product leaves an empty key
-                // behind; HKLM write access is needed.
-                RegistryKey reg_key = Registry.LocalMachine.CreateSubKey(reg_key_name);
+                // Opened for reading only; a product that is not installed has no key.
+                RegistryKey reg_key = Registry.LocalMachine.OpenSubKey(reg_key_name);
                 try
                 {
                     // The cast throws when PATH is not a string value; the catch then leaves path
@@ -71,7 +69,8 @@ namespace SyneRio
                 catch
                 {
                 }
-                reg_key.Close();
+                if (reg_key != null)
+                    reg_key.Close();
             }
 
             return path;
@@ -114,9 +113,8 @@ namespace SyneRio
             {
                 ProcessStartInfo start = new ProcessStartInfo();
                 start.FileName = path;
-                // The filename is passed as the whole argument string, so a path containing spaces
-                // arrives split unless the caller quotes it.
-                start.Arguments = filename;
+                // Quoted, so a path containing spaces arrives as one argument.
+                start.Arguments = "\"" + filename + "\"";
                 start.UseShellExecute = true;
                 // Process.Start exceptions (missing executable, cancelled elevation) propagate to
                 // the caller.

@@ -246,14 +246,14 @@ namespace SyneRio
         }       
 
         /// <summary>
-        /// Opens with CreateSubKey, so reading creates the QSRecorder branch if missing; a missing
-        /// or unreadable value returns the default.
+        /// Opens the QSRecorder branch for reading only; a missing branch or a missing or
+        /// unreadable value returns the default.
         /// </summary>
         private static object GetRegKey(string reg_key_name, object default_value)
         {
             object reg_key_value = default_value;
             Microsoft.Win32.RegistryKey reg_key =
-                Microsoft.Win32.Registry.LocalMachine.CreateSubKey(REG_BRANCH);
+                Microsoft.Win32.Registry.LocalMachine.OpenSubKey(REG_BRANCH);
             try
             {
                 reg_key_value = reg_key.GetValue(reg_key_name);
@@ -266,7 +266,8 @@ namespace SyneRio
             {
                 reg_key_value = default_value;
             }
-            reg_key.Close();
+            if (reg_key != null)
+                reg_key.Close();
             return reg_key_value;
         }
 

@@ -3045,7 +3045,7 @@ namespace SyneRio.Presentation
 
         
         /// <summary>
-        /// The entry is compared with the stored password as a plain string.
+        /// The entry is checked against the stored password hash.
         /// </summary>
         private void AdminToolsUnlock_Click(object sender, EventArgs e)
         {
@@ -3056,7 +3056,7 @@ namespace SyneRio.Presentation
             {
                 string password_attempt = passwordDlg.EnteredPassword;
 
-                if (password_attempt == ConsoleSettings.AdminPassword)
+                if (ConsoleSettings.IsAdminPassword(password_attempt))
                 {
                     EnableAdminTools(true);
                 }
@@ -3081,7 +3081,7 @@ namespace SyneRio.Presentation
             {
                 string password_attempt = passwordDlg.EnteredPassword;
 
-                if (password_attempt == ConsoleSettings.AdminPassword)
+                if (ConsoleSettings.IsAdminPassword(password_attempt))
                 {
                     string password_new = "";
                     string password_confirm = "";

@@ -107,6 +107,21 @@ namespace SyneRio.Tests
         }
 
         [Fact]
+        public void AMappedDriveIsFoundUnderTheUsersNetworkKey()
+        {
+            Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Network\Q").SetValue("RemotePath", @"\\srv\share");
+            try
+            {
+                Assert.Equal(@"\\srv\share\docs\a.iaf", SyneRio.Library.ConsoleSetting.ConsoleSettings.getUncPathName(@"Q:\docs\a.iaf"));
+                Assert.Null(SyneRio.Library.ConsoleSetting.ConsoleSettings.getUncPathName(@"P:\docs\a.iaf"));
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Network\Q");
+            }
+        }
+
+        [Fact]
         public void KeywordListsFindFieldsAndDropEmptyOnes()
         {
             FileItemKeywords keywords = FileItemKeywords.DefaultKeywords;

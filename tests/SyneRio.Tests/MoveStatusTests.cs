@@ -20,7 +20,7 @@ namespace SyneRio.Tests
 
         public MoveStatusTests()
         {
-            _locked = TestEnv.Dictation(_ward, TestEnv.Due(DateTime.Now.AddDays(2), "locked.iaf.lok"), 1, "R_Surname", "Smith", "P_NUM_HISTORY", "1");
+            _locked = TestEnv.Dictation(_ward, TestEnv.Due(DateTime.Now.AddDays(2), "locked  letter.iaf.lok"), 1, "R_Surname", "Smith", "P_NUM_HISTORY", "1");
             AddQueue();
             _grid = Select(Ward, 2);
             foreach (DataGridViewRow row in _grid.Rows)

@@ -57,7 +57,8 @@ namespace SyneRio.Tests
             EnterPassword("secret");
             EnterPassword("secret");
             TestEnv.Call(_form, "AdminToolsLock_Click", null, EventArgs.Empty);
-            Assert.Equal("secret", ConsoleSettings.AdminPassword);
+            Assert.NotEqual("", ConsoleSettings.AdminPassword);
+            Assert.DoesNotContain("secret", ConsoleSettings.AdminPassword);
             Assert.False(AdminUnlocked);
 
             EnterPassword("wrong");
@@ -73,7 +74,18 @@ namespace SyneRio.Tests
             EnterPassword("new");
             TestEnv.Call(_form, "changePasswordToolStripMenuItem_Click", null, EventArgs.Empty);
             Assert.Equal(0, TestEnv.Unanswered);
-            Assert.Equal("new", ConsoleSettings.AdminPassword);
+            Assert.NotEqual("new", ConsoleSettings.AdminPassword);
+            TestEnv.Call(_form, "EnableAdminTools", false);
+            EnterPassword("new");
+            TestEnv.Call(_form, "AdminToolsUnlock_Click", null, EventArgs.Empty);
+            Assert.True(AdminUnlocked);
+
+            // A password stored as plain text, before it was hashed, still unlocks.
+            ConsoleSettings.SetRegKey("AdminPw", "old");
+            TestEnv.Call(_form, "EnableAdminTools", false);
+            EnterPassword("old");
+            TestEnv.Call(_form, "AdminToolsUnlock_Click", null, EventArgs.Empty);
+            Assert.True(AdminUnlocked);
 
             frmMain next = new frmMain();
             Assert.False(TestEnv.Get<ToolStripMenuItem>(next, "installScriptsToolStripMenuItem").Enabled);

@@ -34,6 +34,7 @@ namespace SyneRio.Library.ConsoleSetting
         private const String REG_REPORT_PATH = "ReportsPath";
 
         private const String REG_ADMIN_PASSWORD = "AdminPw";
+        private const String PASSWORD_HASH_PREFIX = "PBKDF2:";
         private const String REG_UPDATE_TIME = "UpdateTime";
         private const String REG_DETAILED_LOG = "DetailedLog";
 
@@ -148,10 +149,30 @@ namespace SyneRio.Library.ConsoleSetting
 
         public static String AdminPassword
         {
-            // The password is kept as a plain registry string; an empty string is returned when
-            // none has been set.
+            // Only a salted hash of the password is kept, so neither the registry nor an exported
+            // profile holds the password; an empty string is returned when none has been set.
             get { return (String) GetRegKey(REG_ADMIN_PASSWORD, ""); }
-            set { SetRegKey(REG_ADMIN_PASSWORD, value); }
+            set { SetRegKey(REG_ADMIN_PASSWORD, String.IsNullOrEmpty(value) ? "" : HashPassword(value, Guid.NewGuid().ToByteArray())); }
+        }
+
+        /// <summary>
+        /// True when the entry is the admin password. A password stored as plain text, before it
+        /// was hashed, is compared as it is.
+        /// </summary>
+        public static bool IsAdminPassword(String entry)
+        {
+            String stored = AdminPassword;
+            if (!stored.StartsWith(PASSWORD_HASH_PREFIX))
+                return entry == stored;
+            return HashPassword(entry, Convert.FromBase64String(stored.Split(':')[1])) == stored;
+        }
+
+        private static String HashPassword(String password, byte[] salt)
+        {
+            using (System.Security.Cryptography.Rfc2898DeriveBytes hash = new System.Security.Cryptography.Rfc2898DeriveBytes(password, salt, 10000))
+            {
+                return PASSWORD_HASH_PREFIX + Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(hash.GetBytes(32));
+            }
         }
 
 
@@ -226,8 +247,8 @@ namespace SyneRio.Library.ConsoleSetting
                 String keyName = "Network\\" + driveLetter;
                 String valueName = "RemotePath";
 
-                // Open the key
-                RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(keyName);
+                // Open the key of the user's mapped drive; an unmapped drive has none and gives null
+                RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(keyName);
 
                 // Get the value
                 try
@@ -337,9 +358,9 @@ namespace SyneRio.Library.ConsoleSetting
         public static  Object GetRegKey(String reg_key_name, Object default_value)
         {
             Object reg_value = default_value;
-            // CreateSubKey creates the branch on first use, so a read on a fresh machine returns
-            // the default instead of failing.
-            RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(REG_BRANCH);
+            // Opened for reading only, so a user without rights to write the local machine reads the
+            // settings; a missing branch, like a missing value, gives the default.
+            RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(REG_BRANCH);
 
             // Catch errors just in case
             try
@@ -357,7 +378,8 @@ namespace SyneRio.Library.ConsoleSetting
                 reg_value = default_value;
             }
 
-            key.Close();
+            if (key != null)
+                key.Close();
 
             return (reg_value);
         }

@@ -36,11 +36,11 @@ namespace SyneRio.Library.General
                     s = s.Replace(":", "-");
 
                     //
-                    // Do not add duplicate or null.
+                    // Do not add duplicate or null (all zeros).
                     //
                     if (!_nicList.Contains(s) &&
                          !String.IsNullOrEmpty(s) &&
-                         s.Substring(0, 2) != "00")
+                         s.Trim('0', '-') != "")
                     {
                         _nicList.Add(s);
                     }
@@ -93,8 +93,8 @@ namespace SyneRio.Library.General
                     for (int i = 0; i < _nicList.Count && address == ""; i++)
                     {
                         string s = (string)_nicList[ i ];
-                        // The load step never keeps addresses starting "00", so this test never
-                        // matches and the first cached address is always returned.
+                        // Addresses starting "00" are real cards and are preferred; otherwise the
+                        // first cached address is returned.
                         if (s.Substring(0, 2) == "00")
                         {
                             address = s;

@@ -52,9 +52,9 @@ namespace SyneRio.Library.General
 
             if (key != "")
             {
-                // CreateSubKey opens the key or creates it when missing, which can need write
-                // access to HKLM and throw. A missing PATH value returns null.
-                RegistryKey rk   = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key);
+                // Opened for reading only; a product that is not installed has no key, and a missing
+                // PATH value returns null.
+                RegistryKey rk   = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key);
                 try
                 {
                     // A PATH value that is not a string fails the cast, and the error is
@@ -63,7 +63,8 @@ namespace SyneRio.Library.General
                 }
                 catch
                 {}
-                rk.Close();
+                if (rk != null)
+                    rk.Close();
             }
 
             return path;
@@ -108,9 +109,8 @@ namespace SyneRio.Library.General
             {
                 ProcessStartInfo psi = new ProcessStartInfo();
                 psi.FileName = path;
-                // The filename goes through unquoted, so a path with spaces reaches the product as
-                // several arguments.
-                psi.Arguments = filename;
+                // Quoted, so a path with spaces reaches the product as one argument.
+                psi.Arguments = "\"" + filename + "\"";
                 psi.UseShellExecute = true;
 
                 Process.Start(psi);

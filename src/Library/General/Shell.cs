@@ -66,8 +66,8 @@ namespace SyneRio.Library.General
             {
                 if (System.IO.File.Exists(filePath))
                 {
-                    // The path is not quoted inside the /select argument.
-                    string argument = "/select, " + filePath;
+                    // The path is quoted inside the /select argument, so spaces do not split it.
+                    string argument = "/select, \"" + filePath + "\"";
 
                     System.Diagnostics.Process.Start("explorer.exe", argument);
 
@@ -145,7 +145,7 @@ namespace SyneRio.Library.General
 
         public static void StartIMFUpdate(string fileName)
         {
-            Shell.StartProcess(Path.Combine(GetPathForApplicationShell(), Shell.IMF_UPDATE_EXE), fileName);
+            Shell.StartProcess(Path.Combine(GetPathForApplicationShell(), Shell.IMF_UPDATE_EXE), "\"" + fileName + "\"");
         }
 
 

@@ -158,7 +158,7 @@ namespace SyneRio.Library.Installing
 
 		/// <summary>
 		/// Returns the subclass result. Any exception is shown in a message box and gives false.
-		/// The writer is then not closed, so a partial file may be left.
+		/// The writer is closed either way, so a partial file may be left.
 		/// </summary>
 		public bool GenerateScript (string filename)
 		{
@@ -166,13 +166,12 @@ namespace SyneRio.Library.Installing
 
 			try
 			{
-				StreamWriter writer = System.IO.File.CreateText (filename);
-
-				WriteHeader (writer);
-				rc = WriteScript (writer);
-				WriteInstall (writer);
-
-				writer.Close();
+				using (StreamWriter writer = System.IO.File.CreateText (filename))
+				{
+					WriteHeader (writer);
+					rc = WriteScript (writer);
+					WriteInstall (writer);
+				}
 			}
 			catch (Exception e)
 			{

@@ -160,14 +160,13 @@ namespace SyneRio.Library.Installing
 		}
 
 		/// <summary>
-		/// CreateSubKey opens the branch and creates it if absent. It needs write access to HKLM,
-		/// and an exception thrown there is not caught here. A missing value or a read error yields
-		/// default_value.
+		/// Opens the branch for reading only, so no write access to HKLM is needed. A missing
+		/// branch or value, or a read error, yields default_value.
 		/// </summary>
 		private static object GetRegKey (string reg_key_name, object default_value)
 		{
 			object rc = default_value;
-			RegistryKey reg_key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(REG_BRANCH);
+			RegistryKey reg_key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(REG_BRANCH);
 			try
 			{
 				rc = reg_key.GetValue(reg_key_name);
@@ -175,7 +174,8 @@ namespace SyneRio.Library.Installing
 					rc = default_value;
 			}
 			catch {rc = default_value;}
-			reg_key.Close();
+			if (reg_key != null)
+				reg_key.Close();
 			return rc;
 		}
 

@@ -176,13 +176,13 @@ namespace SyneRio.Library.Installing
 		}
 
 		/// <summary>
-		/// Opens or creates the QSRecorder branch. If the value is missing or reading it fails,
-		/// default_value is returned instead.
+		/// Opens the QSRecorder branch for reading. If the branch or value is missing or reading it
+		/// fails, default_value is returned instead.
 		/// </summary>
 		private static object GetRegKey (string reg_key_name, object default_value)
 		{
 			object rc = default_value;
-			RegistryKey reg_key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(REG_BRANCH);
+			RegistryKey reg_key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(REG_BRANCH);
 			try
 			{
 				rc = reg_key.GetValue(reg_key_name);
@@ -190,7 +190,8 @@ namespace SyneRio.Library.Installing
 					rc = default_value;
 			}
 			catch {rc = default_value;}
-			reg_key.Close();
+			if (reg_key != null)
+				reg_key.Close();
 			return rc;
 		}
 

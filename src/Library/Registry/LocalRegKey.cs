@@ -27,9 +27,9 @@ namespace SyneRio.Library.Registry
 		public object GetRegKey( string reg_key_name, object default_value )
 		{
 			object ret_value = default_value;
-			// CreateSubKey makes the branch if absent, so reading can create keys and needs write
-			// access to local machine.
-			RegistryKey RootKey =  Microsoft.Win32.Registry.LocalMachine.CreateSubKey(reg_branch);
+			// Opened for reading only, so no write access to local machine is needed; a missing
+			// branch gives the default.
+			RegistryKey RootKey =  Microsoft.Win32.Registry.LocalMachine.OpenSubKey(reg_branch);
 			try
 			{
 				ret_value = RootKey.GetValue( reg_key_name );
@@ -42,7 +42,8 @@ namespace SyneRio.Library.Registry
 			{
 				ret_value = default_value;
 			}
-			RootKey.Close();
+			if ( RootKey != null )
+				RootKey.Close();
 			return ret_value;
 		}
 
