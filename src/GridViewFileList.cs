@@ -178,9 +178,8 @@ namespace SyneRio
 			foreach (DataGridViewColumn column in row.DataGridView.Columns)
 			{
 				string column_name = column.Name;
-				// Cells are written by display position, so this relies on display order matching
-				// cell order.
-				int index = column.DisplayIndex;
+				// Cells are written by column index, whatever the display order.
+				int index = column.Index;
 				// Columns with no matching field or keyword are blanked rather than left holding
 				// stale text.
 				string cell_value = "";
@@ -223,6 +222,10 @@ namespace SyneRio
 				else if (column_name == FileListColumnHeader.DATE_CREATED_HEADING)
 				{
 					cell_value = item.DateCreated.ToString();
+				}
+				else if (column_name == FileListColumnHeader.DATE_COMPLETED_HEADING)
+				{
+					cell_value = item.DateCompleted == DateTime.MaxValue ? "" : item.DateCompleted.ToString();
 				}
 				else
 				{

@@ -19,11 +19,11 @@ namespace SyneRio
             Application.SetCompatibleTextRenderingDefault(false);
 
             // Any other process with this one's name counts as a running copy; the new copy then
-            // only brings list[0]'s main window forward and exits without showing a form.
+            // only brings that copy's main window forward and exits without showing a form.
             Process[] list = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
             if (list.Length > 1)
             {
-                SetForegroundWindow(list[0].MainWindowHandle);
+                SetForegroundWindow(Array.Find(list, p => p.Id != Process.GetCurrentProcess().Id).MainWindowHandle);
             }
             else
             {

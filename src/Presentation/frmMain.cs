@@ -1571,7 +1571,7 @@ namespace SyneRio.Presentation
                 }
                 Application.DoEvents();
 
-                for (int i = 0; (i < 10) && _refresh_background_worker.IsBusy || _load_listing_background_worker.IsBusy; i++)
+                for (int i = 0; (i < 10) && (_refresh_background_worker.IsBusy || _load_listing_background_worker.IsBusy); i++)
                 {
                     System.Threading.Thread.Sleep(100);
                     Application.DoEvents();
@@ -3336,6 +3336,7 @@ namespace SyneRio.Presentation
         {
             MobileDownloadForm form = new MobileDownloadForm();
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void toolStripMenuItemExportSettings_Click(object sender, EventArgs e)

@@ -107,6 +107,7 @@ namespace SyneRio.Tests
         [Fact]
         public void CompletingALockedFileWritesItsStatusAndGivesBackItsName()
         {
+            SearchListDragObject selected = _grid.SelectedItems;
             Confirm("", DialogResult.OK);
             TestEnv.Call(_form, "status_menu_MenuClicked", 1);
             Assert.True(File.Exists(_locked));
@@ -127,6 +128,10 @@ namespace SyneRio.Tests
                 }
                 return false;
             }));
+
+            // The locked name is gone now: setting its status again fails.
+            Confirm("", DialogResult.OK);
+            Assert.False(SyneRio.Library.File.FileListItem.SetObjectStatus(selected, 1));
         }
 
         [Fact]

@@ -833,6 +833,11 @@ namespace SyneRio.Library.File
                                 }
                             }
                         }
+                        else
+                        {
+                            // A file that cannot be opened keeps its status, and the drop fails.
+                            status = false;
+                        }
                         try
                         {
                             // This runs even when Open failed.
@@ -859,6 +864,8 @@ namespace SyneRio.Library.File
                 }
                 SyneRio.Library.Queue.QueueTreeNode.DisableEvents = original_disable_events;
             }
+            else
+                confirm.Dispose();
             return status;
         }
         /// <summary>

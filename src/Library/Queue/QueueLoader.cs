@@ -220,9 +220,8 @@ namespace SyneRio.Library.Queue
 						QueueTreeNode directoryNode = new QueueTreeNode(directory.Substring(directory.LastIndexOf(Path.DirectorySeparatorChar) + 1, directory.Length - (directory.LastIndexOf(Path.DirectorySeparatorChar) + 1)), directory, this, _DelegateUpdateTree);
 						if (_DelegateAddNode != null) 
 							_DelegateAddNode(parentNode, directoryNode);
-						// ok is overwritten for each subfolder, so only the last subfolder's
-						// result is returned.
-						ok = PopulateTreeView(directory,	directoryNode);
+						// Every subfolder is loaded, and any failure among them is returned.
+						ok = PopulateTreeView(directory,	directoryNode) && ok;
 					}
 				}
 			}
@@ -256,6 +255,7 @@ namespace SyneRio.Library.Queue
 		private DateTime _earliestRequired = DateTime.MaxValue;
 		private DateTime _subNodeEarliestTime = DateTime.MaxValue;
 		private DateTime _lastLoadTime = DateTime.MinValue;
+		private DateTime _loadStartTime = DateTime.MinValue;
 		/// <summary>
 		/// MaxValue makes the first LoadDirectory(true) see the last load as older than the last
 		/// event and so start a load.
@@ -342,9 +342,13 @@ namespace SyneRio.Library.Queue
 			get
 			{
 				SyneRio.Library.File.FileListItem[] fileArray;
-				fileArray = new SyneRio.Library.File.FileListItem[_fileList.Count];
-				for (int i=0; i<_fileList.Count; i++)
-					fileArray[i] = (SyneRio.Library.File.FileListItem)_fileList[i];
+				// Locked, as the background load adds and removes items.
+				lock (_fileList)
+				{
+					fileArray = new SyneRio.Library.File.FileListItem[_fileList.Count];
+					for (int i=0; i<_fileList.Count; i++)
+						fileArray[i] = (SyneRio.Library.File.FileListItem)_fileList[i];
+				}
 				return fileArray;
 			}
 		}
@@ -598,10 +602,11 @@ namespace SyneRio.Library.Queue
 				_directory_loaded_event.Set();
 				if ( this._DelegateUpdateTree != null )
 					this._DelegateUpdateTree();
-				_lastLoadTime = System.DateTime.Now;
-				// Equal times make the date test in LoadDirectory false until a watcher event
-				// moves the event time on.
-				_lastDirectoryEventTime = _lastLoadTime;
+				// The load counts from the scan's start, so a watcher event during the scan stays
+				// later than it and that change is loaded next time; a forced reload is cleared.
+				_lastLoadTime = _loadStartTime;
+				if ( _lastDirectoryEventTime == DateTime.MaxValue )
+					_lastDirectoryEventTime = _lastLoadTime;
 			}
 		}
 
@@ -747,12 +752,15 @@ namespace SyneRio.Library.Queue
 			SyneRio.Library.File.FileListItem retval = null;
 			try
 			{
-				for( int i=0;((i<_fileList.Count)&&(retval==null));i++ )
+				lock (_fileList)
 				{
-					SyneRio.Library.File.FileListItem file = (SyneRio.Library.File.FileListItem)_fileList[i];
-					// Paths are matched ignoring case, as Windows file names are.
-					if ( System.String.Equals( file.FullPath, filename, System.StringComparison.CurrentCultureIgnoreCase ) )
-						retval = file;
+					for( int i=0;((i<_fileList.Count)&&(retval==null));i++ )
+					{
+						SyneRio.Library.File.FileListItem file = (SyneRio.Library.File.FileListItem)_fileList[i];
+						// Paths are matched ignoring case, as Windows file names are.
+						if ( System.String.Equals( file.FullPath, filename, System.StringComparison.CurrentCultureIgnoreCase ) )
+							retval = file;
+					}
 				}
 			}
 			catch{}
@@ -799,7 +807,8 @@ namespace SyneRio.Library.Queue
 							// add new file
 							SyneRio.Library.File.FileListItem iaf = new SyneRio.Library.File.FileListItem();
 							iaf.FullPath = file.FullName;
-							_fileList.Add( iaf );
+							lock (_fileList)
+								_fileList.Add( iaf );
 						}
 					}
 
@@ -810,7 +819,8 @@ namespace SyneRio.Library.Queue
 							// Items whose files have gone are removed; a null result from the
 							// lookup makes Remove do nothing.
 							SyneRio.Library.File.FileListItem file = StoredFileListItem( (string)fileCheckList[i] );
-							_fileList.Remove( file );
+							lock (_fileList)
+								_fileList.Remove( file );
 						}
 						fileCheckList.Clear();
 					}
@@ -862,6 +872,7 @@ namespace SyneRio.Library.Queue
 					(test_date) &&
 					(!_background_worker.IsBusy) )
 				{
+					_loadStartTime = System.DateTime.Now;
 					_background_worker.RunWorkerAsync();
 					running = true;
 				}
@@ -1005,6 +1016,8 @@ namespace SyneRio.Library.Queue
 				QueueTreeNode.DisableEvents = disablestate;
 				PathFilesChanged();
 			}
+			else
+				dlgComment.Dispose();
 			return ok;
 		}
 	}
