@@ -25,7 +25,10 @@ namespace SyneRio.Tests
         {
             Engine engine = new Engine();
             string path = Path.Combine(folder, name);
-            engine.CreateVirtualIaf(path);
+            // Written elsewhere and moved into place whole, so a queue watching the folder never
+            // opens it while it is being written.
+            string part = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            engine.CreateVirtualIaf(part);
             engine.Status = status;
             engine.SampleRate = 11025;
             Engine.Fields values = new Engine.Fields(engine);
@@ -35,6 +38,7 @@ namespace SyneRio.Tests
             }
             engine.Save();
             engine.Close();
+            File.Move(part, path);
             return path;
         }
 
