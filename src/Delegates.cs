@@ -13,6 +13,11 @@ namespace SyneRio
   /// </summary>
   public delegate void DelegateThreadFinished();
 
+	/// <summary>
+	/// Handler that takes one string of text to display.
+	/// </summary>
+	public delegate void DelegateDisplayText(string text);
+
 	public delegate void DelegateAddNode(QueueTreeNode parentNode, QueueTreeNode child_node);
 
 	public delegate void DelegateUpdateIcon(QueueTreeNode node);

@@ -1,7 +1,0 @@
-namespace SyneRio
-{
-	/// <summary>
-	/// Handler that takes one string of text to display.
-	/// </summary>
-	public delegate void DelegateDisplayText(string text);
-}
