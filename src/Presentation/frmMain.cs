@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 using System.IO;
 using Obnozo.IntelligentAudioFile;
 using System.Collections;
@@ -37,16 +36,11 @@ namespace SyneRio.Presentation
 
         SocketListener _concurrentLicence = null;
 
-        [DllImport("user32.dll")]
-        static extern bool GetCursorPos(ref Point lpPoint);
-
-        const int SW_SHOWNORMAL = 1;
-
         /// <summary>
         /// This 4-hour window is shared by row and icon colouring and matches the "Required 4
         /// Hours" legend.
         /// </summary>
-        TimeSpan TimeRequired1 = TimeSpan.FromHours(4);
+        TimeSpan TimeRequired4Hours = TimeSpan.FromHours(4);
 
         LicenceServerManagerController _licenceServerController = new LicenceServerManagerController();
 
@@ -266,8 +260,7 @@ namespace SyneRio.Presentation
         {
             InitializeComponent();
 
-            int ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major;
-            string version = ver + "." + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Minor;
+            string version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major + "." + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Minor;
 
             // Major.minor of this assembly, e.g. 4.2, is the version sent to the licence server.
             _concurrentLicence = new SocketListener(QSClient.QSPRODUCT.QSManager, LicenceClientManagerInterface.LicenceUdpPorts, version);
@@ -339,16 +332,16 @@ namespace SyneRio.Presentation
 
 
             //setup cell right click menu
-            MenuItem menu1 = new MenuItem("Move To");
+            MenuItem move_to_menu = new MenuItem("Move To");
 
-            _grid_cell_popup.MenuItems.Add(menu1);
+            _grid_cell_popup.MenuItems.Add(move_to_menu);
 
             ChangeStatusMenuItem status_menu = new ChangeStatusMenuItem();
             status_menu.MenuClicked += new ChangeStatusMenuItem.DelegateStatusMenuClicked(status_menu_MenuClicked);
             _grid_cell_popup.MenuItems.Add(status_menu);
 
             _directory_menu = new QueueMenuItem(_rootNode);
-            menu1.MenuItems.Add(_directory_menu);
+            move_to_menu.MenuItems.Add(_directory_menu);
             _directory_menu.MenuClicked += new QueueMenuItem.DelegateQueueMenuClicked(_directory_menu_MenuClicked);
 
             _open_with_menu = new OpenWithMenuItem();
@@ -681,7 +674,7 @@ namespace SyneRio.Presentation
                 QueueTreeNode node = (QueueTreeNode)e.Argument;
                 GridViewFileList grid_view = node.DataGridView;
 
-                UpdateIconDetails((QueueTreeNode)node);
+                UpdateIconDetails(node);
                 DirectoryInfo info = new DirectoryInfo(node.Directory);
 
                 FileListItem[] file_list = node.FileList;
@@ -942,10 +935,10 @@ namespace SyneRio.Presentation
             
             try
             {
-                OpenWithQSProduct open_with_proudct = new OpenWithQSProduct(product_type);
+                OpenWithQSProduct open_with_product = new OpenWithQSProduct(product_type);
                 SearchListDragObject selected_filenames = _last_selected_node.DataGridView.SelectedItems;
 
-                open_with_proudct.OpenFile(selected_filenames.Filenames[0]);
+                open_with_product.OpenFile(selected_filenames.Filenames[0]);
             }
             catch 
             {
@@ -994,7 +987,7 @@ namespace SyneRio.Presentation
                     color = IconImageDriver.getIconColour(FileDueStatus.imgOverdue);
                 }
                 else
-                    if (item.DateRequired < (DateTime.Now + TimeRequired1))
+                    if (item.DateRequired < (DateTime.Now + TimeRequired4Hours))
                     {
                         color = IconImageDriver.getIconColour(FileDueStatus.imgRequired4Hours);
                     }
@@ -1098,9 +1091,8 @@ namespace SyneRio.Presentation
             RectangleF rect = new RectangleF(0, 0, 1000, 1000);
             CharacterRange[] ranges ={ new CharacterRange(0, text.Length) };
 
-            Region[] regions = new Region[1];
             format.SetMeasurableCharacterRanges(ranges);
-            regions = graphics.MeasureCharacterRanges(text, font, rect, format);
+            Region[] regions = graphics.MeasureCharacterRanges(text, font, rect, format);
             rect = regions[0].GetBounds(graphics);
 
             return (int)(rect.Right + 1.0f);
@@ -1224,14 +1216,14 @@ namespace SyneRio.Presentation
             {
                 QueueTreeNode._directory_loaded_event.Reset();
                 _rootNode.CalculateEarliestRequired();
-                UpdateIconDetails((QueueTreeNode)_rootNode);
+                UpdateIconDetails(_rootNode);
                 _treeUpdateSem.Release();
             }
             
         }
 
         /// <summary>
-        /// The icon colour goes in strict priority: urgent, overdue, due within TimeRequired1,
+        /// The icon colour goes in strict priority: urgent, overdue, due within TimeRequired4Hours,
         /// required today, any due time below DateTime.MaxValue (no priority), else empty. For
         /// example, with the earliest due 10:00 and now 08:00, 10:00 &lt; 12:00 gives the 4-hour
         /// colour. MaxValue stands for "no files".
@@ -1262,7 +1254,7 @@ namespace SyneRio.Presentation
                             colour = FileDueStatus.imgOverdue;
                         }
                         else
-                            if (node.SubNodeEarliestTime < (DateTime.Now + TimeRequired1))
+                            if (node.SubNodeEarliestTime < (DateTime.Now + TimeRequired4Hours))
                             {
                                 colour = FileDueStatus.imgRequired4Hours;
                             }
@@ -1424,7 +1416,7 @@ namespace SyneRio.Presentation
                     {
                         ConsoleSettings.SetColumnWidth(
                             i,
-                            (int)_last_selected_node.DataGridView.Columns[i].Width
+                            _last_selected_node.DataGridView.Columns[i].Width
                         );
                     }
                 }
@@ -1589,7 +1581,7 @@ namespace SyneRio.Presentation
         /// Choosing Cancel aborts the close before anything is shut down. Otherwise the licence is
         /// released on all ports before loaders and workers stop and settings are written.
         /// </summary>
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void frmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (_typing_queues_modified)
             {
@@ -1675,7 +1667,7 @@ namespace SyneRio.Presentation
         private System.Windows.Forms.ToolStripMenuItem licenceInfoDeregisterToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem toolsAdminMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem reportDatabToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem buildDatabasesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem exportReportsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem startPlayerProfileEditorToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem installScriptsToolStripMenuItem;
@@ -1700,13 +1692,13 @@ namespace SyneRio.Presentation
         private System.Windows.Forms.ToolStripMenuItem viewLogToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem mnuFieldnameSettings;
         private System.Windows.Forms.ToolStripMenuItem SetFilePropertyColumnsToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem refresToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem refreshToolStripMenuItem;
         private System.Windows.Forms.ProgressBar progressBarLoad;
-        private System.Windows.Forms.Timer tmrRefresgGrid;
+        private System.Windows.Forms.Timer tmrRefreshGrid;
         private System.Windows.Forms.ToolStripMenuItem mobileDictationToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemExportSettings;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemLoadSettings;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem checkForLatestVersionToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemRequestTechnicalSupport;
         private System.Windows.Forms.ToolStripMenuItem concurrentLicenceServersToolStripMenuItem;
 
@@ -1738,7 +1730,7 @@ namespace SyneRio.Presentation
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.toolStripMenuItemAutoUpdate = new System.Windows.Forms.ToolStripMenuItem();
             this.UpdateTimetoolStripComboBox = new System.Windows.Forms.ToolStripComboBox();
-            this.refresToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.refreshToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.searchToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolsAdminMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.AdminToolsUnlock = new System.Windows.Forms.ToolStripMenuItem();
@@ -1757,11 +1749,11 @@ namespace SyneRio.Presentation
             this.mobileDictationToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.concurrentLicenceServersToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.reportsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.reportDatabToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.buildDatabasesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.exportReportsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.checkForLatestVersionToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.registerToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.licenceInfoDeregisterToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItemRequestTechnicalSupport = new System.Windows.Forms.ToolStripMenuItem();
@@ -1784,7 +1776,7 @@ namespace SyneRio.Presentation
             this.toolStripSeparatorQueuePopup = new System.Windows.Forms.ToolStripSeparator();
             this.addQueueToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.deleteQueueToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.tmrRefresgGrid = new System.Windows.Forms.Timer(this.components);
+            this.tmrRefreshGrid = new System.Windows.Forms.Timer(this.components);
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.SuspendLayout();
             this.pnlTop.SuspendLayout();
@@ -1874,7 +1866,7 @@ namespace SyneRio.Presentation
             this.toolStripMenuItemExportSettings,
             this.toolStripSeparator1,
             this.toolStripMenuItemAutoUpdate,
-            this.refresToolStripMenuItem});
+            this.refreshToolStripMenuItem});
             this.toolStripMenuItemPaths.Name = "toolStripMenuItemPaths";
             this.toolStripMenuItemPaths.Size = new System.Drawing.Size(174, 25);
             this.toolStripMenuItemPaths.Text = "File Monitor Settings";
@@ -1942,13 +1934,13 @@ namespace SyneRio.Presentation
             this.UpdateTimetoolStripComboBox.Size = new System.Drawing.Size(121, 29);
             this.UpdateTimetoolStripComboBox.SelectedIndexChanged += new System.EventHandler(this.UpdateTimetoolStripComboBox_SelectedIndexChanged);
             // 
-            // refresToolStripMenuItem
+            // refreshToolStripMenuItem
             // 
-            this.refresToolStripMenuItem.Name = "refresToolStripMenuItem";
-            this.refresToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.F5;
-            this.refresToolStripMenuItem.Size = new System.Drawing.Size(287, 26);
-            this.refresToolStripMenuItem.Text = "Refresh Now";
-            this.refresToolStripMenuItem.Click += new System.EventHandler(this.refresToolStripMenuItem_Click);
+            this.refreshToolStripMenuItem.Name = "refreshToolStripMenuItem";
+            this.refreshToolStripMenuItem.ShortcutKeys = System.Windows.Forms.Keys.F5;
+            this.refreshToolStripMenuItem.Size = new System.Drawing.Size(287, 26);
+            this.refreshToolStripMenuItem.Text = "Refresh Now";
+            this.refreshToolStripMenuItem.Click += new System.EventHandler(this.refreshToolStripMenuItem_Click);
             // 
             // searchToolStripMenuItem
             // 
@@ -2088,18 +2080,18 @@ namespace SyneRio.Presentation
             // reportsToolStripMenuItem
             // 
             this.reportsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.reportDatabToolStripMenuItem,
+            this.buildDatabasesToolStripMenuItem,
             this.exportReportsToolStripMenuItem});
             this.reportsToolStripMenuItem.Name = "reportsToolStripMenuItem";
             this.reportsToolStripMenuItem.Size = new System.Drawing.Size(80, 25);
             this.reportsToolStripMenuItem.Text = "Reports";
             // 
-            // reportDatabToolStripMenuItem
+            // buildDatabasesToolStripMenuItem
             // 
-            this.reportDatabToolStripMenuItem.Name = "reportDatabToolStripMenuItem";
-            this.reportDatabToolStripMenuItem.Size = new System.Drawing.Size(217, 26);
-            this.reportDatabToolStripMenuItem.Text = "Build Databases";
-            this.reportDatabToolStripMenuItem.Click += new System.EventHandler(this.reportDatabToolStripMenuItem_Click);
+            this.buildDatabasesToolStripMenuItem.Name = "buildDatabasesToolStripMenuItem";
+            this.buildDatabasesToolStripMenuItem.Size = new System.Drawing.Size(217, 26);
+            this.buildDatabasesToolStripMenuItem.Text = "Build Databases";
+            this.buildDatabasesToolStripMenuItem.Click += new System.EventHandler(this.buildDatabasesToolStripMenuItem_Click);
             // 
             // exportReportsToolStripMenuItem
             // 
@@ -2112,7 +2104,7 @@ namespace SyneRio.Presentation
             // 
             this.helpToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.helpToolStripMenuItem1,
-            this.toolStripMenuItem1,
+            this.checkForLatestVersionToolStripMenuItem,
             this.registerToolStripMenuItem,
             this.licenceInfoDeregisterToolStripMenuItem,
             this.toolStripMenuItemRequestTechnicalSupport,
@@ -2128,12 +2120,12 @@ namespace SyneRio.Presentation
             this.helpToolStripMenuItem1.Text = "Help";
             this.helpToolStripMenuItem1.Click += new System.EventHandler(this.helpToolStripMenuItem1_Click);
             // 
-            // toolStripMenuItem1
+            // checkForLatestVersionToolStripMenuItem
             // 
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(295, 26);
-            this.toolStripMenuItem1.Text = "Check For Latest Version";
-            this.toolStripMenuItem1.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.checkForLatestVersionToolStripMenuItem.Name = "checkForLatestVersionToolStripMenuItem";
+            this.checkForLatestVersionToolStripMenuItem.Size = new System.Drawing.Size(295, 26);
+            this.checkForLatestVersionToolStripMenuItem.Text = "Check For Latest Version";
+            this.checkForLatestVersionToolStripMenuItem.Click += new System.EventHandler(this.checkForLatestVersionToolStripMenuItem_Click);
             // 
             // registerToolStripMenuItem
             // 
@@ -2354,12 +2346,12 @@ namespace SyneRio.Presentation
             this.deleteQueueToolStripMenuItem.Text = "Delete Queue";
             this.deleteQueueToolStripMenuItem.Click += new System.EventHandler(this.deleteTypingQueueToolStripMenuItem_Click);
             // 
-            // tmrRefresgGrid
+            // tmrRefreshGrid
             // 
-            this.tmrRefresgGrid.Interval = 5000;
-            this.tmrRefresgGrid.Tick += new System.EventHandler(this.tmrRefresgGrid_Tick);
+            this.tmrRefreshGrid.Interval = 5000;
+            this.tmrRefreshGrid.Tick += new System.EventHandler(this.tmrRefreshGrid_Tick);
             // 
-            // Form1
+            // frmMain
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -2370,12 +2362,12 @@ namespace SyneRio.Presentation
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.KeyPreview = true;
             this.Margin = new System.Windows.Forms.Padding(4);
-            this.Name = "Form1";
+            this.Name = "frmMain";
             this.Text = "QS Enterprise Manager";
-            this.Load += new System.EventHandler(this.Form1_Load);
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
-            this.Resize += new System.EventHandler(this.Form1_Resize);
-            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form1_KeyDown);
+            this.Load += new System.EventHandler(this.frmMain_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmMain_FormClosing);
+            this.Resize += new System.EventHandler(this.frmMain_Resize);
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.frmMain_KeyDown);
             this.splitContainer1.Panel1.ResumeLayout(false);
             this.splitContainer1.ResumeLayout(false);
             this.pnlTop.ResumeLayout(false);
@@ -2392,7 +2384,7 @@ namespace SyneRio.Presentation
         /// <summary>
         /// This fills the space between the top and bottom panels.
         /// </summary>
-        private void Form1_Resize(object sender, EventArgs e)
+        private void frmMain_Resize(object sender, EventArgs e)
         {
             try
             {
@@ -2457,10 +2449,10 @@ namespace SyneRio.Presentation
             return result;
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void frmMain_Load(object sender, EventArgs e)
         {
 
-            string licence_server = (LicenceClientManagerInterface.EnvironmentLicenceServer);
+            string licence_server = LicenceClientManagerInterface.EnvironmentLicenceServer;
             if (licence_server != null)
             {
                 _licenceServerController.addServer(licence_server);
@@ -2885,14 +2877,14 @@ namespace SyneRio.Presentation
 
         /// <summary>
         /// A successful drag recolours the tree now and refreshes the grid 5 s later through the
-        /// one-shot tmrRefresgGrid.
+        /// one-shot tmrRefreshGrid.
         /// </summary>
         private void dataGridView_DragComplete(SearchListDragObject sender, bool success)
         {
             if (success)
             {
                 tmrIconUpdate_Tick(null, null);
-                tmrRefresgGrid.Start();
+                tmrRefreshGrid.Start();
             }
         }
 
@@ -2952,7 +2944,7 @@ namespace SyneRio.Presentation
             search_files.Show();
         }
 
-        private void reportDatabToolStripMenuItem_Click(object sender, EventArgs e)
+        private void buildDatabasesToolStripMenuItem_Click(object sender, EventArgs e)
         {
             ReportsForm reportsForm = new ReportsForm();
             reportsForm.Show();
@@ -3178,9 +3170,7 @@ namespace SyneRio.Presentation
 
                     toolStripSeparatorQueuePopup.Visible = (node == _rootNode) || (node.Parent == _rootNode);
 
-                    Point pos = new Point();
-                    pos = Cursor.Position;
-                    contextMenuStripQueuePopup.Show(pos);
+                    contextMenuStripQueuePopup.Show(Cursor.Position);
                 }
             }
             catch { }
@@ -3309,12 +3299,12 @@ namespace SyneRio.Presentation
             }
         }
 
-		private void refresToolStripMenuItem_Click(object sender, EventArgs e)
+		private void refreshToolStripMenuItem_Click(object sender, EventArgs e)
         {
             tmrIconUpdate_Tick(sender, e);
         }
 
-        private void Form1_KeyDown(object sender, KeyEventArgs e)
+        private void frmMain_KeyDown(object sender, KeyEventArgs e)
         {
         
         }
@@ -3322,11 +3312,11 @@ namespace SyneRio.Presentation
         /// <summary>
         /// Stopping first makes this timer fire once per Start.
         /// </summary>
-        private void tmrRefresgGrid_Tick(object sender, EventArgs e)
+        private void tmrRefreshGrid_Tick(object sender, EventArgs e)
         {
             try
             {
-                tmrRefresgGrid.Stop();
+                tmrRefreshGrid.Stop();
             }
             catch { }
             StartFileRefresh(_last_selected_node);
@@ -3386,7 +3376,7 @@ namespace SyneRio.Presentation
             }
         }
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void checkForLatestVersionToolStripMenuItem_Click(object sender, EventArgs e)
         {
             CheckLatest check_latest = new CheckLatest();
             check_latest.ShowDialog();
@@ -3428,13 +3418,13 @@ namespace SyneRio.Presentation
             ToolStripMenuItem menu = (ToolStripMenuItem)sender;
             RemoteLicenceServer server = (RemoteLicenceServer)menu.Tag;
 
-            LicenceDatabaseInterface Licence_form = new LicenceDatabaseInterface(
+            LicenceDatabaseInterface licence_form = new LicenceDatabaseInterface(
                 LicenceClientManagerInterface.buildMachineId(server.ServerId.CPUId, server.ServerId.BiosSerial, server.ServerId.ComputerName),
                 server.ServerId.HardDriveSerial, server.ServerId.ComputerName);
-            Licence_form.ManagerOnly = true;
-            Licence_form.LicenceServer = server;
-            Licence_form._delegateLicenceServerPageComplete += new LicenceDatabaseInterface.delegateLicenceServerPageComplete(licence_form__delegateLicenceServerPageComplete);
-            Licence_form.ShowDialog();
+            licence_form.ManagerOnly = true;
+            licence_form.LicenceServer = server;
+            licence_form._delegateLicenceServerPageComplete += new LicenceDatabaseInterface.delegateLicenceServerPageComplete(licence_form__delegateLicenceServerPageComplete);
+            licence_form.ShowDialog();
 
             if (!_licence_valid)
             {
@@ -3478,7 +3468,7 @@ namespace SyneRio.Presentation
                 FileDueColours.setDueColour((int)status, colour_dlg.Color);
                 reloadImageList();
                 queue.Image = DirectorytreeView.ImageList.Images[IconImageDriver.IconIndex(status, IconType.ClosedFolder)];
-                refresToolStripMenuItem_Click(null, null);
+                refreshToolStripMenuItem_Click(null, null);
             }
         }
 

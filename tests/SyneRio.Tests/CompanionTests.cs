@@ -32,7 +32,7 @@ namespace SyneRio.Tests
             try
             {
                 TestEnv.Answer("CheckLatest", delegate(Form check) { versions = (ListView)check.Controls[0]; check.DialogResult = DialogResult.OK; });
-                TestEnv.Call(_form, "toolStripMenuItem1_Click", null, EventArgs.Empty);
+                TestEnv.Call(_form, "checkForLatestVersionToolStripMenuItem_Click", null, EventArgs.Empty);
             }
             finally
             {

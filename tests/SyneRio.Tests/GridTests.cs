@@ -56,7 +56,7 @@ namespace SyneRio.Tests
             new Obnozo.IntelligentAudioFile.Engine.Fields(rewrite).Add("R_Surname", "Smyth");
             rewrite.Save();
             rewrite.Close();
-            TestEnv.Call(_form, "refresToolStripMenuItem_Click", null, EventArgs.Empty);
+            TestEnv.Call(_form, "refreshToolStripMenuItem_Click", null, EventArgs.Empty);
             Assert.True(TestEnv.Pump(() => "Smyth".Equals(smith.Cells["R_Surname"].Value)));
 
             TestEnv.Dictation(_ward, "added.iaf", 0);

@@ -159,7 +159,7 @@ namespace SyneRio.Tests
             TestEnv.Dictation(_sub, TestEnv.Due(DateTime.Now.AddHours(-30), "urgent.iaf"), 0);
             Assert.True(UntilText(sub, "Sub - 2"));
             File.Delete(Path.Combine(_ward, Directory.GetFiles(_ward)[0]));
-            TestEnv.Call(_form, "refresToolStripMenuItem_Click", null, EventArgs.Empty);
+            TestEnv.Call(_form, "refreshToolStripMenuItem_Click", null, EventArgs.Empty);
             Assert.True(UntilText(Ward, _ward + " - 0 (2)"));
             Assert.True(TestEnv.Pump(() => { TestEnv.Call(_form, "UpdateTree"); return sub.Colour == FileDueStatus.imgOverdue; }));
         }
