@@ -205,13 +205,13 @@ namespace SyneRio.Presentation
 
 		private void btnGenerate_Click(object sender, EventArgs e)
 		{
-			SaveFileDialog _dialog= new SaveFileDialog();
-			_dialog.Title= "Enter Install Script Filename";
-			_dialog.Filter= InstallScript.ScriptFilter;
-			_dialog.DefaultExt= InstallScript.DefaultScriptExt;
+			SaveFileDialog dialog= new SaveFileDialog();
+			dialog.Title= "Enter Install Script Filename";
+			dialog.Filter= InstallScript.ScriptFilter;
+			dialog.DefaultExt= InstallScript.DefaultScriptExt;
 
 			// Cancelling leaves _script, the registry and the text boxes as they were.
-			if(_dialog.ShowDialog()== DialogResult.OK)
+			if(dialog.ShowDialog()== DialogResult.OK)
 			{
 				// Copy session wide data
             _script.LicenceNumber= txtLicenceNumber.Text.Trim();
@@ -230,7 +230,7 @@ namespace SyneRio.Presentation
             _script.InstallVoiceRecognition= chkVoiceRecognition.Checked;
 
             // Generate install script
-			_script.GenerateScript(_dialog.FileName);
+			_script.GenerateScript(dialog.FileName);
 
 				// Store the settings in the registry
             QSPScript.RegistrySettings.MSIName= txtInstallName.Text.Trim();
@@ -249,7 +249,7 @@ namespace SyneRio.Presentation
 				MessageBox.Show("The install script has been generated");
 
 				// Select the file in explorer
-            Shell.selectFileInExplore(_dialog.FileName);
+            Shell.selectFileInExplore(dialog.FileName);
 			}
 		}
 		#endregion
@@ -302,15 +302,15 @@ namespace SyneRio.Presentation
 
 		private void txtInstallName_DoubleClick(object sender, EventArgs e)
 		{
-			OpenFileDialog _dialog= new OpenFileDialog();
-			_dialog.Title= "Select QSP Install";
-			_dialog.Filter= InstallScript.InstallFilter;
-			_dialog.DefaultExt= InstallScript.DefaultInstallExt;
+			OpenFileDialog dialog= new OpenFileDialog();
+			dialog.Title= "Select QSP Install";
+			dialog.Filter= InstallScript.InstallFilter;
+			dialog.DefaultExt= InstallScript.DefaultInstallExt;
 
-			if(_dialog.ShowDialog()== DialogResult.OK)
+			if(dialog.ShowDialog()== DialogResult.OK)
 			{
 				// Only the file name is kept; the folder chosen in the dialog is dropped.
-				txtInstallName.Text= Path.GetFileName(_dialog.FileName);
+				txtInstallName.Text= Path.GetFileName(dialog.FileName);
 			}
 
 		}
