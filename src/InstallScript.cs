@@ -43,7 +43,7 @@ namespace SyneRio
             set { _headerText = value; }
         }
 
-        public bool DoIntsall
+        public bool DoInstall
         {
             set { _doInstall = value; }
         }

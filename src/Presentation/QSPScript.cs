@@ -218,7 +218,7 @@ namespace SyneRio.Presentation
             // Values are trimmed here. The same trimmed install name and licence number are stored
             // in the registry below.
             _script.InstallName= txtInstallName.Text.Trim();
-            _script.DoIntsall= chkInstall.Checked;
+            _script.DoInstall= chkInstall.Checked;
             _script.SilentInstall= chkSilentInstall.Checked;
             _script.ProfilePath= txtProfilePath.Text.Trim();
             _script.DefaultPath= txtDefaultDirectory.Text.Trim();

@@ -162,7 +162,7 @@ namespace SyneRio.Presentation
 			{
 				_script.LicenceNumber = txtLicenceNumber.Text.Trim();
 				_script.InstallName = txtInstallName.Text.Trim();
-				_script.DoIntsall = chkInstall.Checked;
+				_script.DoInstall = chkInstall.Checked;
 				_script.SilentInstall = chkSilentInstall.Checked;
 				_script.ProfilePath = txtProfilePath.Text.Trim();
 				_script.WorkingPath = txtWorkingPath.Text.Trim();

@@ -53,7 +53,7 @@ namespace SyneRio.Library.Installing
 
 		
 		public string HeaderText {set {_headerText = value;}}
-		public bool DoIntsall {set {_doInstall = value;}}
+		public bool DoInstall {set {_doInstall = value;}}
 		public bool SilentInstall {set {_silent_install = value;}}
 		public string InstallName 
 		{
