@@ -85,9 +85,9 @@ namespace SyneRio.Library.Installing
 			string reg_key = QSP_APP_REG_PATH + LICENCE_REG_KEY;
 			string val = _licenceNumber;
 			if (!string.IsNullOrEmpty (val))
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateStringRegText (reg_key, val));
+				writer.WriteLine (InstallScript.CreateStringRegText (reg_key, val));
 			else
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateDeleteRegKeyText (reg_key));
+				writer.WriteLine (InstallScript.CreateDeleteRegKeyText (reg_key));
 		}
 
 		private void WriteProfile (StreamWriter writer)
@@ -95,9 +95,9 @@ namespace SyneRio.Library.Installing
 			string reg_key = REG_PATH  + PROFILE_PATH_REG_KEY;
 			string val = _profile_path;
 			if (!string.IsNullOrEmpty (val))
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateStringRegText (reg_key, val));
+				writer.WriteLine (InstallScript.CreateStringRegText (reg_key, val));
 			else
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateDeleteRegKeyText (reg_key));
+				writer.WriteLine (InstallScript.CreateDeleteRegKeyText (reg_key));
 		}
 
 		private void WriteDefaultDir (StreamWriter writer)
@@ -115,9 +115,9 @@ namespace SyneRio.Library.Installing
 			string reg_key = REG_PATH  + DOWNLOAD_PATH_REG_KEY;
 			string val = _downloadPath;
 			if (!string.IsNullOrEmpty (val))
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateStringRegText (reg_key, val));
+				writer.WriteLine (InstallScript.CreateStringRegText (reg_key, val));
 			else
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateDeleteRegKeyText (reg_key));
+				writer.WriteLine (InstallScript.CreateDeleteRegKeyText (reg_key));
 		}
 
 		private void WriteCompletedDir (StreamWriter writer)
@@ -125,9 +125,9 @@ namespace SyneRio.Library.Installing
 			string reg_key = REG_PATH  + COMPLETED_PATH_REG_KEY;
 			string val = _completedPath;
 			if (!string.IsNullOrEmpty (val))
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateStringRegText (reg_key, val));
+				writer.WriteLine (InstallScript.CreateStringRegText (reg_key, val));
 			else
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateDeleteRegKeyText (reg_key));
+				writer.WriteLine (InstallScript.CreateDeleteRegKeyText (reg_key));
 		}
 
 		private void WriteReportsDir (StreamWriter writer)
@@ -135,9 +135,9 @@ namespace SyneRio.Library.Installing
 			string reg_key = REG_PATH  + REPORTS_PATH_REG_KEY;
 			string val = _reportsPath;
 			if (!string.IsNullOrEmpty (val))
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateStringRegText (reg_key, val));
+				writer.WriteLine (InstallScript.CreateStringRegText (reg_key, val));
 			else
-				writer.WriteLine (SyneRio.Library.Installing.InstallScript.CreateDeleteRegKeyText (reg_key));
+				writer.WriteLine (InstallScript.CreateDeleteRegKeyText (reg_key));
 		}
 	
 		/// <summary>
