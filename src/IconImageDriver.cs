@@ -59,7 +59,7 @@ namespace SyneRio
         /// pixel is read and written through GetPixel and SetPixel, so the cost grows with the
         /// number of pixels.
         /// </summary>
-        public static Bitmap changeBitmatColour(Bitmap src, Color new_colour)
+        public static Bitmap changeBitmapColour(Bitmap src, Color new_colour)
         {
             Bitmap scnd = new Bitmap(src);
             for (int wdx = 0; wdx < scnd.Width; wdx++)
@@ -177,7 +177,7 @@ namespace SyneRio
                 Bitmap icon = new Bitmap(Assembly.GetExecutingAssembly().
                     GetManifestResourceStream("SyneRio.Icons." + image_name));
 
-                icon = changeBitmatColour(icon, getIconColour(colour));
+                icon = changeBitmapColour(icon, getIconColour(colour));
                 Icon new_icon = Icon.FromHandle(icon.GetHicon());
 
                 return new_icon;

@@ -47,7 +47,7 @@ namespace SyneRio.Library.General
         /// </summary>
         private const int TRANSPARENT_MASK = unchecked((int)0xfffefefe);
 
-        public static Bitmap changeBitmatColour(Bitmap src, Color new_colour)
+        public static Bitmap changeBitmapColour(Bitmap src, Color new_colour)
         {
             // Works on a copy, so the caller's bitmap is left untouched.
             Bitmap new_bitmap = new Bitmap(src);
@@ -136,7 +136,7 @@ namespace SyneRio.Library.General
 
         public static bool LoadImageList(System.Windows.Forms.ImageList list)
         {
-            bool succeded = false;
+            bool succeeded = false;
 
             try
             {
@@ -149,11 +149,11 @@ namespace SyneRio.Library.General
                     list.Images.Add(GetEmbeddedImage(ImageNames[i], (Enums.FileDueStatus)col_index));
                 }
                 
-                succeded = true;
+                succeeded = true;
             }
             catch { }
             
-            return succeded;
+            return succeeded;
         }
 
         private static Icon GetEmbeddedImage(string image_name, Enums.FileDueStatus colour)
@@ -170,7 +170,7 @@ namespace SyneRio.Library.General
             catch
             {
                 // Recolours the PNG with the status colour and converts it to an icon handle.
-                return Icon.FromHandle(changeBitmatColour(new Bitmap(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(image_root + image_name)),
+                return Icon.FromHandle(changeBitmapColour(new Bitmap(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(image_root + image_name)),
                     getIconColour(colour)).GetHicon());
             }
         }

@@ -20,7 +20,7 @@ namespace SyneRio.Library.General
         private string _filename = null;
         private bool _timestamp = false;
 
-        public bool EnableTimetamp
+        public bool EnableTimestamp
         {
             set { _timestamp = value; }
             get { return _timestamp; }
@@ -57,15 +57,15 @@ namespace SyneRio.Library.General
             {
                 // Append is false, so this truncates any earlier log. Call it once before
                 // WriteText or earlier lines are lost.
-                System.IO.StreamWriter _writer = new System.IO.StreamWriter(_filename, false);
+                System.IO.StreamWriter writer = new System.IO.StreamWriter(_filename, false);
 
                 if (_timestamp)
                 {
                     text = Timestamp + " " + text;
                 }
 
-                _writer.WriteLine(text);
-                _writer.Close();
+                writer.WriteLine(text);
+                writer.Close();
             }
             catch
             {
@@ -104,15 +104,15 @@ namespace SyneRio.Library.General
             try
             {
                 // Append is true, so a missing file is created and an existing one is extended.
-                System.IO.StreamWriter _writer = new System.IO.StreamWriter(_filename, true);
+                System.IO.StreamWriter writer = new System.IO.StreamWriter(_filename, true);
 
                 if (_timestamp)
                 {
                     text = Timestamp + " " + text;
                 }
 
-                _writer.WriteLine(text);
-                _writer.Close();
+                writer.WriteLine(text);
+                writer.Close();
             }
             catch
             {

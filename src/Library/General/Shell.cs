@@ -13,7 +13,7 @@ namespace SyneRio.Library.General
     /// </summary>
     public class Shell
     {
-        public const int SW_SHOWNORNMAL = 1;
+        public const int SW_SHOWNORMAL = 1;
 
         public const string QSR_MANAGER_NAME = @"SyneRio.exe";
         public const string BUG_SUBMIT_APP_NAME = @"BugSubmission.exe";
