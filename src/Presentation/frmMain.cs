@@ -304,7 +304,7 @@ namespace SyneRio.Presentation
             // The log is created only after LoadRegKeys because its file name and detail setting
             // come from ConsoleSettings.
             LogWriter.ApplicationLog = new LogWriter(ConsoleSettings.LogFileName);
-            LogWriter.ApplicationLog.EnableTimetamp = true;
+            LogWriter.ApplicationLog.EnableTimestamp = true;
 
             // With detailed logging on, Initialise is not called for either log.
             if (!ConsoleSettings.EnableDetailedLog)
@@ -1319,7 +1319,7 @@ namespace SyneRio.Presentation
 
             try
             {
-                string lanPath = (string)ConsoleSettings.GetRegKey("LanQueue", "");
+                string lanPath = (string)ConsoleSettings.GetRegKey(ConsoleSettings.REG_LAN_PATH, "");
                 fbd.SelectedPath = lanPath;
             }
             catch { }
@@ -1328,7 +1328,7 @@ namespace SyneRio.Presentation
             {
                 string queue_folder = fbd.SelectedPath;
 
-                ConsoleSettings.SetRegKey("LanQueue", fbd.SelectedPath);
+                ConsoleSettings.SetRegKey(ConsoleSettings.REG_LAN_PATH, fbd.SelectedPath);
 
                 LoadQueuePath(queue_folder);
 

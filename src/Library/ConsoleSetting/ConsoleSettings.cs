@@ -27,7 +27,7 @@ namespace SyneRio.Library.ConsoleSetting
         private const String REG_NUM_PATHS = "NumberPaths";
         public const String REG_QUEUE_NAME = "QueueName";
         public const String REG_COLUMN_NAME = "ColumnName";
-        public const String REG_DATABSE_FIELDS = "DatabaseFields";
+        public const String REG_DATABASE_FIELDS = "DatabaseFields";
         private const String REG_WIDTH = "FormWidth";
         private const String REG_PANEL_WIDTH = "PanelWidth";
         private const String REG_HEIGHT = "FormHeight";
@@ -194,9 +194,9 @@ namespace SyneRio.Library.ConsoleSetting
 
                 // If nothing is stored, this falls back to QueueProperties.txt in the program
                 // folder, and that default is not written back.
-                return (String)GetRegKey(REG_DATABSE_FIELDS, default_file);
+                return (String)GetRegKey(REG_DATABASE_FIELDS, default_file);
             }
-            set { SetRegKey(REG_DATABSE_FIELDS, value); }
+            set { SetRegKey(REG_DATABASE_FIELDS, value); }
         }
 
         // Width of the form

@@ -80,12 +80,11 @@ namespace SyneRio.Library.Registry
 				}
 				else
 				{
-					// get the properites from the local computer so it's stored correctly
-					string strReg2 = "HKEY_LOCAL_MACHINE\\" + _reg_path;
+					// get the properties from the local computer so it's stored correctly
 					// With no saved file, the current branch is exported to a temporary copy,
 					// written to the expected name, then imported by a second call.
 					string filename = _filename + ".loc";
-					Process reg = Process.Start( "regedit.exe", "/e \"" + filename + "\" \"" + strReg2 + "\"" );
+					Process reg = Process.Start( "regedit.exe", "/e \"" + filename + "\" \"" + strReg + "\"" );
 					reg.WaitForExit();
 
 					// read the text
