@@ -11,7 +11,7 @@ namespace SyneRio.Components
 {
     public class GridViewFileList  : DataGridView 
     {
-        private static TimeSpan TimeRequired1 
+        private static TimeSpan TimeRequired4Hours 
         {
             get
             {
@@ -170,7 +170,7 @@ namespace SyneRio.Components
             }
 
             // Colours are checked in priority order: urgent red, past due purple, due within
-            // TimeRequired1 (four hours) royal blue, otherwise due today cyan, else black. At
+            // TimeRequired4Hours (four hours) royal blue, otherwise due today cyan, else black. At
             // 10:00 a file due at 13:00 is royal blue, one due at 18:00 the same day cyan.
             Color color_date = Color.Black;
 
@@ -182,7 +182,7 @@ namespace SyneRio.Components
             {
                 color_date = Color.Purple; // CALL IT OVERDUE - it is already late
             }
-            else if (file_item.DateRequired < DateTime.Now + TimeRequired1) // DateTime.Now < file_item.DateRequired < DateTime.Now + TimeRequired1 for time span 1
+            else if (file_item.DateRequired < DateTime.Now + TimeRequired4Hours) // DateTime.Now < file_item.DateRequired < DateTime.Now + TimeRequired4Hours for time span 1
             {
                 color_date = Color.RoyalBlue;
             }

@@ -268,14 +268,14 @@ namespace SyneRio.Library.Queue
 
 		private SyneRio.Library.General.Enums.FileDueStatus _colour = SyneRio.Library.General.Enums.FileDueStatus.imgClear;
 		private FileSystemWatcher _pathWatcher = new FileSystemWatcher();
-		private GridViewFileList _dataGridView1;
+		private GridViewFileList _dataGridView;
 		public static FileItemKeywords _gridViewFieldKeywords = new FileItemKeywords();
 		private event SyneRio.Presentation.DelegateUpdateTree _DelegateUpdateTree;
 
 		/// <summary>
 		/// Four hours
 		/// </summary>
-		static System.TimeSpan TimeRequired1
+		static System.TimeSpan TimeRequired4Hours
 		{
 			get
 			{
@@ -307,11 +307,11 @@ namespace SyneRio.Library.Queue
 		{
 			get
 			{
-				return _dataGridView1;
+				return _dataGridView;
 			}
 			set
 			{
-				_dataGridView1 = value;
+				_dataGridView = value;
 			}
 		}
 
@@ -868,7 +868,7 @@ namespace SyneRio.Library.Queue
 			{
 				// The first operator is a non-short-circuit AND, so the three tests read as: last
 				// load older than last event, dates tested, and worker idle.
-				if ( (_lastLoadTime.CompareTo( _lastDirectoryEventTime ) < 0) &
+				if ( (_lastLoadTime.CompareTo( _lastDirectoryEventTime ) < 0) &&
 					(test_date) &&
 					(!_background_worker.IsBusy) )
 				{
