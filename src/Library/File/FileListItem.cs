@@ -463,7 +463,7 @@ namespace SyneRio.Library.File
             try
             {
                 // A missing or non-numeric FILETYPE falls back to dictation.
-                int type = (int)int.Parse(fields.GetValue("FILETYPE"));
+                int type = int.Parse(fields.GetValue("FILETYPE"));
                 _file_type = (Obnozo.FieldNames.IAF_FILE_TYPES)type;
             }
             catch
@@ -523,8 +523,8 @@ namespace SyneRio.Library.File
             try
             {
                 // A missing or non-numeric addendum field counts as no addendum.
-                int addendum = (int)int.Parse(fields.GetValue(FILE_PROPERTIES_ADDENDUM_FIELD_NAME));
-                _addendum = addendum != 0 ? true : false;
+                int addendum = int.Parse(fields.GetValue(FILE_PROPERTIES_ADDENDUM_FIELD_NAME));
+                _addendum = addendum != 0;
             }
             catch
             {
@@ -793,7 +793,7 @@ namespace SyneRio.Library.File
 			                try
 			                {
 				                // A missing count means the history is written into slot 0.
-				                num_hist = (int)int.Parse(fields.GetValue("P_NUM_HISTORY"));
+				                num_hist = int.Parse(fields.GetValue("P_NUM_HISTORY"));
 			                }
 			                catch
 			                {
@@ -803,11 +803,11 @@ namespace SyneRio.Library.File
 			                string text_key = "";
 			                // A history entry is added only if a field-name set exists for this
 			                // index. P_NUM_HISTORY is then advanced to point past it.
-			                if (Obnozo.FieldNames.GetHistoryFieldNames(num_hist, ref user_key, ref date_key, ref text_key))
+			                if (Obnozo.FieldNames.GetHistoryFieldNames(num_hist, ref text_key, ref date_key, ref user_key))
 			                {
-				                fields.Add(text_key, user);
+				                fields.Add(user_key, user);
 				                fields.Add(date_key, dt);
-				                fields.Add(user_key, text);
+				                fields.Add(text_key, text);
 				                num_hist++;
 				                fields.Add("P_NUM_HISTORY", num_hist.ToString());
 			                }
