@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.Windows.Forms;
+using SyneRio.Library.File.Enums;
 
 namespace SyneRio.Components
 {
@@ -31,17 +32,17 @@ namespace SyneRio.Components
 
         void complete_Click(object sender, EventArgs e)
         {
-            SendStatus(2);
+            SendStatus((int)FILE_STATUS.COMPLETE);
         }
 
         void locked_Click(object sender, EventArgs e)
         {
-            SendStatus(1);
+            SendStatus((int)FILE_STATUS.LOCKED);
         }
 
         private void unlocked_Click(object sender, EventArgs e)
         {
-            SendStatus(0);
+            SendStatus((int)FILE_STATUS.UNLOCKED);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace SyneRio.Components
 
             for (int i = 0; i < 3;++i)
             {
-                SyneRio.Library.General.Enums.PRODUCT_TYPE prod = (Enums.PRODUCT_TYPE)i;
+                Enums.PRODUCT_TYPE prod = (Enums.PRODUCT_TYPE)i;
 
                 MenuItem menu_item = new MenuItem(OpenWithQSProduct.GetProductName(prod));
                 this.MenuItems.Add(menu_item);
@@ -51,7 +51,7 @@ namespace SyneRio.Components
 
         public event DelegateOpenWithMenuClicked MenuClicked;
 
-        public delegate void DelegateOpenWithMenuClicked(SyneRio.Library.General.Enums.PRODUCT_TYPE product_type);
+        public delegate void DelegateOpenWithMenuClicked(Enums.PRODUCT_TYPE product_type);
 
         /// <summary>
         /// Called with the current selection: the whole menu is enabled only for exactly one file,
@@ -68,7 +68,7 @@ namespace SyneRio.Components
                 // Each submenu is enabled only if its product has a path
                 foreach (MenuItem m in this.MenuItems)
                 {
-                    SyneRio.Library.General.Enums.PRODUCT_TYPE prod_type = (Enums.PRODUCT_TYPE)m.Tag;
+                    Enums.PRODUCT_TYPE prod_type = (Enums.PRODUCT_TYPE)m.Tag;
                     m.Enabled = OpenWithQSProduct.ProductHasPath(prod_type);
                 }
             }
