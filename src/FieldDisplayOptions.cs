@@ -29,8 +29,8 @@ namespace SyneRio {
         /// Items added here start ticked.
         /// </summary>
         public void AddKeyword(KeywordFieldNameAssociation right) {
-            KeywordFieldNameAssociation kff = new KeywordFieldNameAssociation(right);
-            lstKeywords.Items.Add(kff, true);
+            KeywordFieldNameAssociation keyword = new KeywordFieldNameAssociation(right);
+            lstKeywords.Items.Add(keyword, true);
         }
 
         /// <summary>
@@ -41,8 +41,8 @@ namespace SyneRio {
             get {
                 FileItemKeywords selected = new FileItemKeywords();
                 for (int x = 0; x < lstKeywords.CheckedItems.Count; x++) {
-                    KeywordFieldNameAssociation kwsn = (KeywordFieldNameAssociation)lstKeywords.CheckedItems[x];
-                    selected.AddKeyword(kwsn);
+                    KeywordFieldNameAssociation keyword = (KeywordFieldNameAssociation)lstKeywords.CheckedItems[x];
+                    selected.AddKeyword(keyword);
                 }
                 return selected;
             }
@@ -71,19 +71,19 @@ namespace SyneRio {
             //load dictionary for current kw list
             FileItemKeywords all = FileItemKeywords.DefaultKeywords;
             // Holds only ticked rows, so a default is matched against chosen fields alone.
-            FileItemKeywords me = this.SelectedItems;
+            FileItemKeywords chosen = this.SelectedItems;
 
             for (int x = 0; x < all.Keywords.Count; x++) {
-                KeywordFieldNameAssociation right = (KeywordFieldNameAssociation)all.Keywords[x];
+                KeywordFieldNameAssociation default_keyword = (KeywordFieldNameAssociation)all.Keywords[x];
                 //do we already have this keyword?
-                bool found = true;
-                for (int y = 0; y < me.Keywords.Count && found!=false; y++) {
-                    KeywordFieldNameAssociation wrong = (KeywordFieldNameAssociation)me.Keywords[y];
-                    if (right.Text == wrong.Text)
-                        found = false;
+                bool missing = true;
+                for (int y = 0; y < chosen.Keywords.Count && missing; y++) {
+                    KeywordFieldNameAssociation chosen_keyword = (KeywordFieldNameAssociation)chosen.Keywords[y];
+                    if (default_keyword.Text == chosen_keyword.Text)
+                        missing = false;
                 }
-                if (found)
-                    lstKeywords.Items.Add(right, false);
+                if (missing)
+                    lstKeywords.Items.Add(default_keyword, false);
             }
             btnDown.Enabled = false;
             btnUp.Enabled = false;
@@ -97,17 +97,17 @@ namespace SyneRio {
         private void btnUp_Click(object sender, EventArgs e) {
             //get item and position before moving up
             try {
-                KeywordFieldNameAssociation kwsn = (KeywordFieldNameAssociation)lstKeywords.SelectedItem;
+                KeywordFieldNameAssociation keyword = (KeywordFieldNameAssociation)lstKeywords.SelectedItem;
                 int pos = lstKeywords.SelectedIndex;
                 // Read the tick before removing, since RemoveAt drops it and the row would come
                 // back unticked.
-                bool c = lstKeywords.GetItemChecked(pos);
+                bool ticked = lstKeywords.GetItemChecked(pos);
                 int targetpos = pos - 1;
                 if (targetpos >= 0) {
                     //set it, then remove it, then re-insert it in the right position
                     lstKeywords.Items.RemoveAt(pos);
-                    lstKeywords.Items.Insert(targetpos, kwsn);
-                    lstKeywords.SetItemChecked(targetpos, c);
+                    lstKeywords.Items.Insert(targetpos, keyword);
+                    lstKeywords.SetItemChecked(targetpos, ticked);
                     // Setting the selection raises SelectedIndexChanged, which refreshes which
                     // move buttons are enabled.
                     lstKeywords.SelectedIndex = targetpos;
@@ -120,17 +120,17 @@ namespace SyneRio {
         private void btnDown_Click(object sender, EventArgs e) {
             //get item and position before moving down
             try {
-                KeywordFieldNameAssociation kwsn = (KeywordFieldNameAssociation)lstKeywords.SelectedItem;
+                KeywordFieldNameAssociation keyword = (KeywordFieldNameAssociation)lstKeywords.SelectedItem;
                 int pos = lstKeywords.SelectedIndex;
-                bool c = lstKeywords.GetItemChecked(pos);
+                bool ticked = lstKeywords.GetItemChecked(pos);
                 int targetpos = pos + 1;
                 // Checked against the count before removal. With A,B,C and A at 0: removing gives
                 // B,C, and inserting at 1 gives B,A,C.
                 if (targetpos < lstKeywords.Items.Count) {
                     //set it, then remove it, then insert it in the right postion
                     lstKeywords.Items.RemoveAt(pos);
-                    lstKeywords.Items.Insert(targetpos, kwsn);
-                    lstKeywords.SetItemChecked(targetpos, c);
+                    lstKeywords.Items.Insert(targetpos, keyword);
+                    lstKeywords.SetItemChecked(targetpos, ticked);
                     lstKeywords.SelectedIndex = targetpos;
                 }
             }
@@ -140,8 +140,8 @@ namespace SyneRio {
 
         private void btnAddField_Click(object sender, EventArgs e) {
             // The display-as text is passed before the field name.
-            KeywordFieldNameAssociation kwsn = new KeywordFieldNameAssociation(txtColumnsName.Text, txtFieldName.Text);
-            this.AddKeyword(kwsn);
+            KeywordFieldNameAssociation keyword = new KeywordFieldNameAssociation(txtColumnsName.Text, txtFieldName.Text);
+            this.AddKeyword(keyword);
             txtFieldName.Text = "";
             txtColumnsName.Text = "";
         }
