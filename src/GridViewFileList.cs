@@ -72,7 +72,7 @@ namespace SyneRio
 		}
 
 		/** Private Properties */
-		private static TimeSpan TimeRequired1 { get { return (TimeSpan.FromHours(4)); } }
+		private static TimeSpan TimeRequired4Hours { get { return (TimeSpan.FromHours(4)); } }
 
 		/** Private Functions */
 		private void drag_object_DragComplete(SearchListDragObject sender, bool success)
@@ -168,7 +168,7 @@ namespace SyneRio
 				row_color = Color.Red;
 			else if (item.DateRequired < DateTime.Now)
 				row_color = Color.Purple;
-			else if (item.DateRequired < DateTime.Now + TimeRequired1)
+			else if (item.DateRequired < DateTime.Now + TimeRequired4Hours)
 				row_color = Color.RoyalBlue;
 			else if (item.RequiredToday)
 				row_color = Color.Cyan;

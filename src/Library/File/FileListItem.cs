@@ -782,10 +782,10 @@ namespace SyneRio.Library.File
                         {
                             bool rename_from_locked = false;
                             // An excellent impromptu workaround for renaming the file to a unlocked file
-                            if ((file.ToLower().EndsWith(".iaf.lok")) && (new_status != (int)SyneRio.Library.File.Enums.FILE_STATUS.LOCKED))
+                            if ((file.ToLower().EndsWith(IAFFileExtensions.LOCKED_EXT)) && (new_status != (int)SyneRio.Library.File.Enums.FILE_STATUS.LOCKED))
                             {
                                 rename_from_locked = true;
-                                new_filename = file.Replace(".iaf.lok", ".iaf");
+                                new_filename = file.Replace(IAFFileExtensions.LOCKED_EXT, IAFFileExtensions.IAF_EXT);
                                 text += "\r\nFilename changed from " + file + " to " + new_filename + "\r\n";
                             }
 
