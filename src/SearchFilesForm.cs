@@ -20,12 +20,12 @@ namespace SyneRio
         private RadioButton btnMatchAll;
         private CheckBox chkSearchSubfolders;
         private Label lblSearch;
-        private Button txtButtonQueue;
+        private Button btnQueue;
         private ContextMenu _button_queue_popup = new ContextMenu();
         private ContextMenu _grid_cell_popup = new ContextMenu();
         private SplitContainer splitContainer1;
         private Panel pnlOptions;
-        private Panel pnStatus;
+        private Panel pnlStatus;
         private Panel panel1;
         private Button btnFewer;
         private Button btnMore;
@@ -41,7 +41,7 @@ namespace SyneRio
         private OpenWithMenuItem _open_with_menu;
         private ArrayList _searchTerms = new ArrayList();
 
-        GridViewFileList _dataGridView1 = new GridViewFileList();
+        GridViewFileList _dataGridView = new GridViewFileList();
         System.Windows.Forms.Timer _drag_timer = new System.Windows.Forms.Timer();
 
         public delegate void DelegateRemovedSelectedObjects();
@@ -72,13 +72,13 @@ namespace SyneRio
             btnMatchAll = new System.Windows.Forms.RadioButton();
             chkSearchSubfolders = new System.Windows.Forms.CheckBox();
             lblSearch = new System.Windows.Forms.Label();
-            txtButtonQueue = new System.Windows.Forms.Button();
+            btnQueue = new System.Windows.Forms.Button();
             splitContainer1 = new System.Windows.Forms.SplitContainer();
             pnlOptions = new System.Windows.Forms.Panel();
             panel1 = new System.Windows.Forms.Panel();
             btnFewer = new System.Windows.Forms.Button();
             btnMore = new System.Windows.Forms.Button();
-            pnStatus = new System.Windows.Forms.Panel();
+            pnlStatus = new System.Windows.Forms.Panel();
             pnlBottomRight = new System.Windows.Forms.Panel();
             cmdClose = new System.Windows.Forms.Button();
             pnlTop.SuspendLayout();
@@ -87,7 +87,7 @@ namespace SyneRio
             splitContainer1.Panel2.SuspendLayout();
             splitContainer1.SuspendLayout();
             panel1.SuspendLayout();
-            pnStatus.SuspendLayout();
+            pnlStatus.SuspendLayout();
             pnlBottomRight.SuspendLayout();
             SuspendLayout();
             // 
@@ -98,7 +98,7 @@ namespace SyneRio
             pnlTop.Controls.Add(btnMatchAll);
             pnlTop.Controls.Add(chkSearchSubfolders);
             pnlTop.Controls.Add(lblSearch);
-            pnlTop.Controls.Add(txtButtonQueue);
+            pnlTop.Controls.Add(btnQueue);
             pnlTop.Dock = System.Windows.Forms.DockStyle.Top;
             pnlTop.Location = new System.Drawing.Point(0, 0);
             pnlTop.Name = "pnlTop";
@@ -187,17 +187,17 @@ namespace SyneRio
             lblSearch.TabIndex = 3;
             lblSearch.Text = "Search for files in: ";
             // 
-            // txtButtonQueue
+            // btnQueue
             // 
-            txtButtonQueue.AutoSize = true;
-            txtButtonQueue.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-            txtButtonQueue.Location = new System.Drawing.Point(112, 14);
-            txtButtonQueue.Name = "txtButtonQueue";
-            txtButtonQueue.Size = new System.Drawing.Size(53, 23);
-            txtButtonQueue.TabIndex = 2;
-            txtButtonQueue.Text = "button1";
-            txtButtonQueue.UseVisualStyleBackColor = true;
-            txtButtonQueue.Click += new System.EventHandler(txtButtonQueue_Click);
+            btnQueue.AutoSize = true;
+            btnQueue.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            btnQueue.Location = new System.Drawing.Point(112, 14);
+            btnQueue.Name = "btnQueue";
+            btnQueue.Size = new System.Drawing.Size(53, 23);
+            btnQueue.TabIndex = 2;
+            btnQueue.Text = "button1";
+            btnQueue.UseVisualStyleBackColor = true;
+            btnQueue.Click += new System.EventHandler(btnQueue_Click);
             // 
             // splitContainer1
             // 
@@ -214,7 +214,7 @@ namespace SyneRio
             // 
             // splitContainer1.Panel2
             // 
-            splitContainer1.Panel2.Controls.Add(pnStatus);
+            splitContainer1.Panel2.Controls.Add(pnlStatus);
             splitContainer1.Size = new System.Drawing.Size(762, 274);
             splitContainer1.SplitterDistance = 99;
             splitContainer1.TabIndex = 3;
@@ -260,15 +260,15 @@ namespace SyneRio
             btnMore.UseVisualStyleBackColor = true;
             btnMore.Click += new System.EventHandler(btnMore_Click);
             // 
-            // pnStatus
+            // pnlStatus
             // 
-            pnStatus.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            pnStatus.Controls.Add(pnlBottomRight);
-            pnStatus.Dock = System.Windows.Forms.DockStyle.Bottom;
-            pnStatus.Location = new System.Drawing.Point(0, 135);
-            pnStatus.Name = "pnStatus";
-            pnStatus.Size = new System.Drawing.Size(758, 32);
-            pnStatus.TabIndex = 0;
+            pnlStatus.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
+            pnlStatus.Controls.Add(pnlBottomRight);
+            pnlStatus.Dock = System.Windows.Forms.DockStyle.Bottom;
+            pnlStatus.Location = new System.Drawing.Point(0, 135);
+            pnlStatus.Name = "pnlStatus";
+            pnlStatus.Size = new System.Drawing.Size(758, 32);
+            pnlStatus.TabIndex = 0;
             // 
             // pnlBottomRight
             // 
@@ -307,7 +307,7 @@ namespace SyneRio
             splitContainer1.Panel2.ResumeLayout(false);
             splitContainer1.ResumeLayout(false);
             panel1.ResumeLayout(false);
-            pnStatus.ResumeLayout(false);
+            pnlStatus.ResumeLayout(false);
             pnlBottomRight.ResumeLayout(false);
             ResumeLayout(false);
         }
@@ -330,22 +330,22 @@ namespace SyneRio
             _drag_timer.Interval = 500;
             _drag_timer.Tick += new EventHandler(_drag_timer_Tick);
             _DelegateRemovedSelectedObjects = new DelegateRemovedSelectedObjects(RemovedSelectedObjects);
-            splitContainer1.Panel2.Controls.Add(_dataGridView1);
+            splitContainer1.Panel2.Controls.Add(_dataGridView);
 
-            _dataGridView1.CellContentDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this._dataGridView1_CellContentDoubleClick);
-            _dataGridView1.CellMouseDown += new
-                System.Windows.Forms.DataGridViewCellMouseEventHandler(this._dataGridView1_CellMouseDown);
-            _dataGridView1.CellMouseUp += new
-                System.Windows.Forms.DataGridViewCellMouseEventHandler(this._dataGridView1_CellMouseUp);
-            _dataGridView1.DragComplete += new
-                DelegateSearchListDragObjectComplete(_dataGridView1_DragComplete);
+            _dataGridView.CellContentDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this._dataGridView_CellContentDoubleClick);
+            _dataGridView.CellMouseDown += new
+                System.Windows.Forms.DataGridViewCellMouseEventHandler(this._dataGridView_CellMouseDown);
+            _dataGridView.CellMouseUp += new
+                System.Windows.Forms.DataGridViewCellMouseEventHandler(this._dataGridView_CellMouseUp);
+            _dataGridView.DragComplete += new
+                DelegateSearchListDragObjectComplete(_dataGridView_DragComplete);
 
-            _dataGridView1.Dock = DockStyle.Fill;
-            _dataGridView1.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
+            _dataGridView.Dock = DockStyle.Fill;
+            _dataGridView.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
 
             _DelegateThreadFinished = new DelegateThreadFinished(ThreadFinished);
             _DelegateAddFilename = new DelegateAddFilename(AddFullFileName);
-            _DelegateRefreshGridRow = new DelegateRefreshGridRow(_dataGridView1.RefreshGridRow);
+            _DelegateRefreshGridRow = new DelegateRefreshGridRow(_dataGridView.RefreshGridRow);
             _eventStopThread = new ManualResetEvent(false);
             _eventThreadStopped = new ManualResetEvent(false);
             _root = root;
@@ -353,7 +353,7 @@ namespace SyneRio
             _selected_node = selected_node;
             // selected_node must not be null, because its text labels the queue button straight
             // away.
-            txtButtonQueue.Text = _selected_node.Text;
+            btnQueue.Text = _selected_node.Text;
 
             MenuItem mi = new MenuItem(_root.Text);
             _button_queue_popup.MenuItems.Add(mi);
@@ -408,7 +408,7 @@ namespace SyneRio
             try
             {
                 OpenWithQSProduct qs_prod = new OpenWithQSProduct(product_type);
-                SearchListDragObject drag_obj = _dataGridView1.SelectedItems;
+                SearchListDragObject drag_obj = _dataGridView.SelectedItems;
                 // Only the first selected file is opened. Any failure, including an empty
                 // selection, is silently ignored.
                 qs_prod.OpenFile(drag_obj.Filenames[0]);
@@ -417,9 +417,9 @@ namespace SyneRio
         }
         private void status_menu_MenuClicked(int status)
         {
-            FileListItem.SetObjectStatus(_dataGridView1.SelectedItems, status);
+            FileListItem.SetObjectStatus(_dataGridView.SelectedItems, status);
         }
-        private void _dataGridView1_DragComplete(SearchListDragObject sender, bool success)
+        private void _dataGridView_DragComplete(SearchListDragObject sender, bool success)
         {
             if(success)
             {
@@ -430,7 +430,7 @@ namespace SyneRio
         }
         private void _directory_menu_MenuClicked(QueueTreeNode node)
         {
-            node.DropFiles( _dataGridView1.SelectedItems);
+            node.DropFiles( _dataGridView.SelectedItems);
         }
         private void _drag_timer_Tick(object sender, EventArgs e)
         {
@@ -442,11 +442,11 @@ namespace SyneRio
                 _drag_timer.Enabled = false;
                 _drag_timer.Stop();
 
-                SearchListDragObject drag_obj = _dataGridView1.SelectedItems;
+                SearchListDragObject drag_obj = _dataGridView.SelectedItems;
                 if (drag_obj != null)
                 {
                     // perform the drag-and-drop
-                    _dataGridView1.DoDragDrop(
+                    _dataGridView.DoDragDrop(
                         new DataObject(SearchListDragObject.DragFormat, drag_obj),
                         DragDropEffects.Move);
                 }
@@ -456,7 +456,7 @@ namespace SyneRio
                 MessageBox.Show(ex.Message);
             }
         }
-        private void _dataGridView1_CellMouseUp(object sender, DataGridViewCellMouseEventArgs e)
+        private void _dataGridView_CellMouseUp(object sender, DataGridViewCellMouseEventArgs e)
         {
             try
             {
@@ -467,15 +467,15 @@ namespace SyneRio
 
                 if (e.Button == System.Windows.Forms.MouseButtons.Right)
                 {
-                    SearchListDragObject drag_obj = _dataGridView1.SelectedItems;
+                    SearchListDragObject drag_obj = _dataGridView.SelectedItems;
                     if (drag_obj != null)
                     {
-                        Rectangle rect_current = _dataGridView1.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
+                        Rectangle rect_current = _dataGridView.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
                         _open_with_menu.EnableMenu(drag_obj);
                         _directory_menu.Reload();
                         _directory_menu.EnableDragNode(drag_obj);
 
-                        _grid_cell_popup.Show(_dataGridView1, new Point(rect_current.Right, rect_current.Top));
+                        _grid_cell_popup.Show(_dataGridView, new Point(rect_current.Right, rect_current.Top));
                     }
                 }
             }
@@ -484,7 +484,7 @@ namespace SyneRio
                 MessageBox.Show(ex.Message);
             }
         }
-        private void _dataGridView1_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+        private void _dataGridView_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
         {
             try
             {
@@ -501,16 +501,16 @@ namespace SyneRio
                 MessageBox.Show(ex.Message);
             }
         }
-        private bool LoadSearchterms()
+        private bool LoadSearchTerms()
         {
             try
             {
                 _searchTerms.Clear();
-                _dataGridView1.Columns.Clear();
-                _dataGridView1.FieldKeywords.Keywords.Clear();
+                _dataGridView.Columns.Clear();
+                _dataGridView.FieldKeywords.Keywords.Clear();
 
-                _dataGridView1.Columns.Add("FilePath", "Queue Path" );
-                _dataGridView1.Columns.Add("FileName", "Filename" );
+                _dataGridView.Columns.Add("FilePath", "Queue Path" );
+                _dataGridView.Columns.Add("FileName", "Filename" );
                 // The grid is rebuilt from two fixed path columns plus one column per distinct
                 // GridColumnName. A panel whose term cannot be read is skipped.
                 for (int i = 0; i < pnlOptions.Controls.Count; i++)
@@ -522,9 +522,9 @@ namespace SyneRio
 
                         _searchTerms.Add(srch);
 
-                        if (!_dataGridView1.Columns.Contains(srch.GridColumnName))
+                        if (!_dataGridView.Columns.Contains(srch.GridColumnName))
                         {
-                            _dataGridView1.Columns.Add(srch.GridColumnName, srch.ToString());
+                            _dataGridView.Columns.Add(srch.GridColumnName, srch.ToString());
                         }
                     }
                     catch { }
@@ -695,11 +695,11 @@ namespace SyneRio
         {
             // The full path goes into the first column, and the row just appended is taken as the
             // last row. The FileListItem in Tag is what double-click and refresh read back.
-            _dataGridView1.Rows.Add(item.FullPath);
-            DataGridViewRow file_row = _dataGridView1.Rows[_dataGridView1.RowCount - 1];
+            _dataGridView.Rows.Add(item.FullPath);
+            DataGridViewRow file_row = _dataGridView.Rows[_dataGridView.RowCount - 1];
 
             file_row.Tag = item;
-            _dataGridView1.RefreshGridRow(file_row);
+            _dataGridView.RefreshGridRow(file_row);
         }
         private SearchPanel CreateSearchPanel()
         {
@@ -753,18 +753,18 @@ namespace SyneRio
                 // path.
                 if (_selected_node == _root)
                 {
-                    txtButtonQueue.Text = _selected_node.Text;
+                    btnQueue.Text = _selected_node.Text;
                 }
                 else
                 {
-                    txtButtonQueue.Text = _selected_node.Directory;
+                    btnQueue.Text = _selected_node.Directory;
                 }
             }
             catch { }
         }
-        private void txtButtonQueue_Click(object sender, EventArgs e)
+        private void btnQueue_Click(object sender, EventArgs e)
         {
-            _button_queue_popup.Show(txtButtonQueue, new Point(0, 0));
+            _button_queue_popup.Show(btnQueue, new Point(0, 0));
         }
 
         private void btnMore_Click(object sender, EventArgs e)
@@ -783,8 +783,8 @@ namespace SyneRio
         private void btnClear_Click(object sender, EventArgs e)
         {
             StopThread();
-            _dataGridView1.Rows.Clear();
-            _dataGridView1.Columns.Clear();
+            _dataGridView.Rows.Clear();
+            _dataGridView.Columns.Clear();
             pnlOptions.Controls.Clear();
             pnlOptions.Controls.Add(CreateSearchPanel());
             btnFewer.Enabled = false;
@@ -795,8 +795,8 @@ namespace SyneRio
         }
         private void btnSearch_Click(object sender, EventArgs e)
         {
-            _dataGridView1.Rows.Clear();
-            if (LoadSearchterms())
+            _dataGridView.Rows.Clear();
+            if (LoadSearchTerms())
             {
                 StartSearch();
             }
@@ -815,17 +815,17 @@ namespace SyneRio
         #region Interop
         private void RemovedSelectedObjects()
         {
-            DataGridViewSelectedRowCollection selected_rows = _dataGridView1.SelectedRows;
+            DataGridViewSelectedRowCollection selected_rows = _dataGridView.SelectedRows;
             foreach (DataGridViewRow file_row in selected_rows)
             {
-                _dataGridView1.Rows.Remove(file_row);
+                _dataGridView.Rows.Remove(file_row);
             }
         }
-        private void _dataGridView1_CellContentDoubleClick(object sender, DataGridViewCellEventArgs e)
+        private void _dataGridView_CellContentDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             try
             {
-                DataGridViewRow file_row = _dataGridView1.Rows[e.RowIndex];
+                DataGridViewRow file_row = _dataGridView.Rows[e.RowIndex];
                 FileListItem MyRow = (FileListItem)(file_row.Tag);
                 if (MyRow != null)
                 {
@@ -844,7 +844,7 @@ namespace SyneRio
                     else
                     {
                         MessageBox.Show(MyRow.FullPath + " has been moved or deleted");
-                        _dataGridView1.Rows.Remove(file_row);
+                        _dataGridView.Rows.Remove(file_row);
                     }
                 }
             }

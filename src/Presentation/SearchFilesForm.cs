@@ -27,7 +27,7 @@ namespace SyneRio.Presentation
 		private ContextMenu _button_queue_popup = new ContextMenu();
 		private ContextMenu _grid_cell_popup = new ContextMenu();
 		private	ArrayList _searchTerms = new ArrayList();
-		private GridViewFileList _dataGridView1 = new GridViewFileList();
+		private GridViewFileList _dataGridView = new GridViewFileList();
 		private OpenWithMenuItem _open_with_menu;
 		private DelegateAddFilename _DelegateAddFilename;
 		private DelegateRefreshGridRow _DelegateRefreshGridRow;
@@ -38,7 +38,7 @@ namespace SyneRio.Presentation
 		private System.ComponentModel.IContainer components;
 		private Panel pnlTop;
 		private Label lblSearch;
-		private Button txtButtonQueue;
+		private Button btnQueue;
 		private CheckBox chkSearchSubfolders;
 		private RadioButton btnMatchAll;
 		private RadioButton btnMatchAny;
@@ -50,7 +50,7 @@ namespace SyneRio.Presentation
 		private Button btnFewer;
 		private Button btnMore;
 		private Panel pnlOptions;
-		private Panel pnStatus;
+		private Panel pnlStatus;
 		private Panel pnlBottomRight;
 		private Button cmdClose;
 		private Button btnCancel;
@@ -79,22 +79,22 @@ namespace SyneRio.Presentation
 
 			_DelegateRemovedSelectedObjects = RemovedSelectedObjects;
             
-			this.splitContainer1.Panel2.Controls.Add(_dataGridView1);
-			this._dataGridView1.CellContentDoubleClick += new DataGridViewCellEventHandler(_dataGridView1_CellContentDoubleClick);
-			this._dataGridView1.CellMouseDown += new DataGridViewCellMouseEventHandler(_dataGridView1_CellMouseDown);
-			this._dataGridView1.CellMouseUp += new DataGridViewCellMouseEventHandler(_dataGridView1_CellMouseUp);
-			this._dataGridView1.DragComplete += new DelegateSearchListDragObjectComplete(_dataGridView1_DragComplete);
-			this._dataGridView1.Dock = DockStyle.Fill;
-			this._dataGridView1.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
+			this.splitContainer1.Panel2.Controls.Add(_dataGridView);
+			this._dataGridView.CellContentDoubleClick += new DataGridViewCellEventHandler(_dataGridView_CellContentDoubleClick);
+			this._dataGridView.CellMouseDown += new DataGridViewCellMouseEventHandler(_dataGridView_CellMouseDown);
+			this._dataGridView.CellMouseUp += new DataGridViewCellMouseEventHandler(_dataGridView_CellMouseUp);
+			this._dataGridView.DragComplete += new DelegateSearchListDragObjectComplete(_dataGridView_DragComplete);
+			this._dataGridView.Dock = DockStyle.Fill;
+			this._dataGridView.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
 
 			this._DelegateThreadFinished = new DelegateThreadFinished(ThreadFinished);
 			this._DelegateAddFilename = new DelegateAddFilename(AddFullFileName);
-			this._DelegateRefreshGridRow = new DelegateRefreshGridRow(this._dataGridView1.RefreshGridRow);
+			this._DelegateRefreshGridRow = new DelegateRefreshGridRow(this._dataGridView.RefreshGridRow);
 			this._eventStopThread = new ManualResetEvent(false);
 			this._eventThreadStopped = new ManualResetEvent(false);
 			this._root = root;
 			this._selected_node = selected_node ?? root;
-			this.txtButtonQueue.Text = this._selected_node.Text;
+			this.btnQueue.Text = this._selected_node.Text;
 			// The queue picker menu is built once from the tree given at construction.
 			MenuItem path_menu = new MenuItem(this._root.Text);
 			this._button_queue_popup.MenuItems.Add(path_menu);
@@ -148,7 +148,7 @@ namespace SyneRio.Presentation
 			try
 			{
 				OpenWithQSProduct open_with_qs_product = new OpenWithQSProduct(product_type);
-				SearchListDragObject drag_items = this._dataGridView1.SelectedItems;
+				SearchListDragObject drag_items = this._dataGridView.SelectedItems;
 				// Only the first selected file is opened; failures are ignored.
 				open_with_qs_product.OpenFile(drag_items.Filenames[0]);
 			}
@@ -164,7 +164,7 @@ namespace SyneRio.Presentation
 			_status_change = true;
 			try
 			{
-				FileListItem.SetObjectStatus(this._dataGridView1.SelectedItems, status);
+				FileListItem.SetObjectStatus(this._dataGridView.SelectedItems, status);
 			}
 			finally
 			{
@@ -172,7 +172,7 @@ namespace SyneRio.Presentation
 			}
 		}
 
-		private void _dataGridView1_DragComplete(SearchListDragObject sender, bool success)
+		private void _dataGridView_DragComplete(SearchListDragObject sender, bool success)
 		{
 			if(success && _status_change)
 			{
@@ -189,7 +189,7 @@ namespace SyneRio.Presentation
 
 		private void RefreshSelectedObjects()
 		{
-			foreach(DataGridViewRow row in this._dataGridView1.SelectedRows)
+			foreach(DataGridViewRow row in this._dataGridView.SelectedRows)
 			{
 				FileListItem item = (FileListItem)row.Tag;
 				// An unlocked or completed file has lost its locked extension.
@@ -198,15 +198,15 @@ namespace SyneRio.Presentation
 					item.FullPath = item.FullPath.Substring(0, item.FullPath.Length - IAFFileExtensions.LOCKED_EXT.Length) + IAFFileExtensions.IAF_EXT;
 				}
 				item.LoadFieldData();
-				this._dataGridView1.RefreshGridRow(row);
+				this._dataGridView.RefreshGridRow(row);
 			}
 		}
 
 		private void btnClear_Click(object sender, EventArgs e)
 		{
 			this.StopThread();
-			this._dataGridView1.Rows.Clear();
-			this._dataGridView1.Columns.Clear();
+			this._dataGridView.Rows.Clear();
+			this._dataGridView.Columns.Clear();
 			this.pnlOptions.Controls.Clear();
 			this.pnlOptions.Controls.Add(CreateSearchPanel());
 			this.btnFewer.Enabled = false;
@@ -214,7 +214,7 @@ namespace SyneRio.Presentation
 
 		private void _directory_menu_MenuClicked(QueueTreeNode node)
 		{
-			node.DropFiles(this._dataGridView1.SelectedItems);
+			node.DropFiles(this._dataGridView.SelectedItems);
 		}
 
 		private void _drag_timer_Tick(object sender, EventArgs e)
@@ -224,10 +224,10 @@ namespace SyneRio.Presentation
 				this._drag_timer.Enabled = false;
 				this._drag_timer.Stop();
 
-				SearchListDragObject drag_items = this._dataGridView1.SelectedItems;
+				SearchListDragObject drag_items = this._dataGridView.SelectedItems;
 				if(drag_items != null)
 				{
-					this._dataGridView1.DoDragDrop(new DataObject(SearchListDragObject.DragFormat, drag_items), DragDropEffects.Move);
+					this._dataGridView.DoDragDrop(new DataObject(SearchListDragObject.DragFormat, drag_items), DragDropEffects.Move);
 				}
 			}
 			catch(Exception ex)
@@ -236,7 +236,7 @@ namespace SyneRio.Presentation
 			}
 		}
 
-		private void _dataGridView1_CellMouseUp(object sender, DataGridViewCellMouseEventArgs e)
+		private void _dataGridView_CellMouseUp(object sender, DataGridViewCellMouseEventArgs e)
 		{
 			try
 			{
@@ -245,17 +245,17 @@ namespace SyneRio.Presentation
 
 				if(e.Button == MouseButtons.Right)
 				{
-					SearchListDragObject drag_items = this._dataGridView1.SelectedItems;
+					SearchListDragObject drag_items = this._dataGridView.SelectedItems;
 					if(drag_items != null)
 					{
-						Rectangle rect = this._dataGridView1.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
+						Rectangle rect = this._dataGridView.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
 
 						// The popup menus are prepared for the current selection on every
 						// right-click.
 						this._open_with_menu.EnableMenu(drag_items);
 						this._directory_menu.Reload();
 						this._directory_menu.EnableDragNode(drag_items);
-						this._grid_cell_popup.Show(this._dataGridView1, new Point(rect.Right, rect.Top));
+						this._grid_cell_popup.Show(this._dataGridView, new Point(rect.Right, rect.Top));
 					}
 				}
 			}
@@ -265,7 +265,7 @@ namespace SyneRio.Presentation
 			}
 		}
 
-		private void _dataGridView1_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+		private void _dataGridView_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
 		{
 			try
 			{
@@ -289,25 +289,25 @@ namespace SyneRio.Presentation
 		/// panel that throws is skipped. Returns false when no criterion could be read, and no
 		/// search is started.
 		/// </summary>
-		private bool LoadSearchterms()
+		private bool LoadSearchTerms()
 		{
 			try
 			{
 				this._searchTerms.Clear();
-				this._dataGridView1.Columns.Clear();
-				this._dataGridView1.FieldKeywords.Keywords.Clear();
-				this._dataGridView1.Columns.Add("FilePath", "Queue Path");
-				this._dataGridView1.Columns.Add("FileName", "Filename");
+				this._dataGridView.Columns.Clear();
+				this._dataGridView.FieldKeywords.Keywords.Clear();
+				this._dataGridView.Columns.Add("FilePath", "Queue Path");
+				this._dataGridView.Columns.Add("FileName", "Filename");
 				for(int i = 0; i < this.pnlOptions.Controls.Count; i++)
 				{
 					try
 					{
-						FileItemSearchTerm it = ((SearchPanel)this.pnlOptions.Controls[i]).SelectedSearchTerm;
-						this._searchTerms.Add(it);
+						FileItemSearchTerm search_term = ((SearchPanel)this.pnlOptions.Controls[i]).SelectedSearchTerm;
+						this._searchTerms.Add(search_term);
 
-						if(!this._dataGridView1.Columns.Contains(it.GridColumnName))
+						if(!this._dataGridView.Columns.Contains(search_term.GridColumnName))
 						{
-							this._dataGridView1.Columns.Add(it.GridColumnName, it.ToString());
+							this._dataGridView.Columns.Add(search_term.GridColumnName, search_term.ToString());
 						}
 					}
 					catch
@@ -459,10 +459,10 @@ namespace SyneRio.Presentation
 		{
 			// Only the path cell is set here; the row's Tag holds the item and RefreshGridRow
 			// fills the other columns from it.
-			this._dataGridView1.Rows.Add(new object[]{item.FullPath});
-			DataGridViewRow row = this._dataGridView1.Rows[this._dataGridView1.RowCount - 1];
+			this._dataGridView.Rows.Add(new object[]{item.FullPath});
+			DataGridViewRow row = this._dataGridView.Rows[this._dataGridView.RowCount - 1];
 			row.Tag = item;
-			this._dataGridView1.RefreshGridRow(row);
+			this._dataGridView.RefreshGridRow(row);
 		}
 
 		internal static SearchPanel CreateSearchPanel()
@@ -513,11 +513,11 @@ namespace SyneRio.Presentation
 				// The root shows its display text; other queues show their directory path.
 				if(this._selected_node == this._root)
 				{
-					this.txtButtonQueue.Text = this._selected_node.Text;
+					this.btnQueue.Text = this._selected_node.Text;
 				}
 				else
 				{
-					this.txtButtonQueue.Text = this._selected_node.Directory;
+					this.btnQueue.Text = this._selected_node.Directory;
 				}
 			}
 			catch
@@ -525,9 +525,9 @@ namespace SyneRio.Presentation
 			}
 		}
 
-		private void txtButtonQueue_Click(object sender, EventArgs e)
+		private void btnQueue_Click(object sender, EventArgs e)
 		{
-			this._button_queue_popup.Show(txtButtonQueue, new Point(0, 0));
+			this._button_queue_popup.Show(btnQueue, new Point(0, 0));
 		}
 
 		private void btnMore_Click(object sender, EventArgs e)
@@ -550,9 +550,9 @@ namespace SyneRio.Presentation
 
 		private void btnSearch_Click(object sender, EventArgs e)
 		{
-			// Rows are cleared before LoadSearchterms rebuilds the columns.
-			this._dataGridView1.Rows.Clear();
-			if(this.LoadSearchterms())
+			// Rows are cleared before LoadSearchTerms rebuilds the columns.
+			this._dataGridView.Rows.Clear();
+			if(this.LoadSearchTerms())
 			{
 				this.StartSearch();
 			}
@@ -570,17 +570,17 @@ namespace SyneRio.Presentation
 
 		private void RemovedSelectedObjects()
 		{
-			foreach(DataGridViewRow row in this._dataGridView1.SelectedRows)
+			foreach(DataGridViewRow row in this._dataGridView.SelectedRows)
 			{
-				this._dataGridView1.Rows.Remove(row);
+				this._dataGridView.Rows.Remove(row);
 			}
 		}
 
-		private void _dataGridView1_CellContentDoubleClick(object sender, DataGridViewCellEventArgs e)
+		private void _dataGridView_CellContentDoubleClick(object sender, DataGridViewCellEventArgs e)
 		{
 			try
 			{
-				DataGridViewRow grid_row = this._dataGridView1.Rows[e.RowIndex];
+				DataGridViewRow grid_row = this._dataGridView.Rows[e.RowIndex];
 				FileListItem item = (FileListItem)grid_row.Tag;
 				if(item != null)
 				{
@@ -594,7 +594,7 @@ namespace SyneRio.Presentation
 					else
 					{
 						System.Windows.Forms.MessageBox.Show(item.FullPath + " has been moved or deleted");
-						this._dataGridView1.Rows.Remove(grid_row);					}
+						this._dataGridView.Rows.Remove(grid_row);					}
 				}
 			}
 			catch{}
@@ -621,13 +621,13 @@ namespace SyneRio.Presentation
 			this.btnMatchAll = new RadioButton();
 			this.chkSearchSubfolders = new CheckBox();
 			this.lblSearch = new Label();
-			this.txtButtonQueue = new Button();
+			this.btnQueue = new Button();
 			this.splitContainer1 = new SplitContainer();
 			this.pnlOptions = new Panel();
 			this.panel1 = new Panel();
 			this.btnFewer = new Button();
 			this.btnMore = new Button();
-			this.pnStatus = new Panel();
+			this.pnlStatus = new Panel();
 			this.pnlBottomRight = new Panel();
 			this.cmdClose = new Button();
 			this.pnlTop.SuspendLayout();
@@ -636,7 +636,7 @@ namespace SyneRio.Presentation
 			this.splitContainer1.Panel2.SuspendLayout();
 			this.splitContainer1.SuspendLayout();
 			this.panel1.SuspendLayout();
-			this.pnStatus.SuspendLayout();
+			this.pnlStatus.SuspendLayout();
 			this.pnlBottomRight.SuspendLayout();
 			this.SuspendLayout();
 			//
@@ -647,7 +647,7 @@ namespace SyneRio.Presentation
 			this.pnlTop.Controls.Add(this.btnMatchAll);
 			this.pnlTop.Controls.Add(this.chkSearchSubfolders);
 			this.pnlTop.Controls.Add(this.lblSearch);
-			this.pnlTop.Controls.Add(this.txtButtonQueue);
+			this.pnlTop.Controls.Add(this.btnQueue);
 			this.pnlTop.Dock = DockStyle.Top;
 			this.pnlTop.Location = new Point(0, 0);
 			this.pnlTop.Name = "pnlTop";
@@ -736,17 +736,17 @@ namespace SyneRio.Presentation
 			this.lblSearch.TabIndex = 3;
 			this.lblSearch.Text = "Search for files in: ";
 			//
-			// txtButtonQueue
+			// btnQueue
 			//
-			this.txtButtonQueue.AutoSize = true;
-			this.txtButtonQueue.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-			this.txtButtonQueue.Location = new Point(112, 14);
-			this.txtButtonQueue.Name = "txtButtonQueue";
-			this.txtButtonQueue.Size = new Size(53, 23);
-			this.txtButtonQueue.TabIndex = 2;
-			this.txtButtonQueue.Text = "button1";
-			this.txtButtonQueue.UseVisualStyleBackColor = true;
-			this.txtButtonQueue.Click += new EventHandler(this.txtButtonQueue_Click);
+			this.btnQueue.AutoSize = true;
+			this.btnQueue.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			this.btnQueue.Location = new Point(112, 14);
+			this.btnQueue.Name = "btnQueue";
+			this.btnQueue.Size = new Size(53, 23);
+			this.btnQueue.TabIndex = 2;
+			this.btnQueue.Text = "button1";
+			this.btnQueue.UseVisualStyleBackColor = true;
+			this.btnQueue.Click += new EventHandler(this.btnQueue_Click);
 			//
 			// splitContainer1
 			//
@@ -757,7 +757,7 @@ namespace SyneRio.Presentation
 			this.splitContainer1.Orientation = Orientation.Horizontal;
 			this.splitContainer1.Panel1.Controls.Add(this.pnlOptions);
 			this.splitContainer1.Panel1.Controls.Add(this.panel1);
-			this.splitContainer1.Panel2.Controls.Add(this.pnStatus);
+			this.splitContainer1.Panel2.Controls.Add(this.pnlStatus);
 			this.splitContainer1.Size = new Size(762, 274);
 			this.splitContainer1.SplitterDistance = 99;
 			this.splitContainer1.TabIndex = 3;
@@ -803,15 +803,15 @@ namespace SyneRio.Presentation
 			this.btnMore.UseVisualStyleBackColor = true;
 			this.btnMore.Click += new EventHandler(this.btnMore_Click);
 			//
-			// pnStatus
+			// pnlStatus
 			//
-			this.pnStatus.BorderStyle = BorderStyle.Fixed3D;
-			this.pnStatus.Controls.Add(this.pnlBottomRight);
-			this.pnStatus.Dock = DockStyle.Bottom;
-			this.pnStatus.Location = new Point(0, 135);
-			this.pnStatus.Name = "pnStatus";
-			this.pnStatus.Size = new Size(758, 32);
-			this.pnStatus.TabIndex = 0;
+			this.pnlStatus.BorderStyle = BorderStyle.Fixed3D;
+			this.pnlStatus.Controls.Add(this.pnlBottomRight);
+			this.pnlStatus.Dock = DockStyle.Bottom;
+			this.pnlStatus.Location = new Point(0, 135);
+			this.pnlStatus.Name = "pnlStatus";
+			this.pnlStatus.Size = new Size(758, 32);
+			this.pnlStatus.TabIndex = 0;
 			//
 			// pnlBottomRight
 			//
@@ -850,7 +850,7 @@ namespace SyneRio.Presentation
 			this.splitContainer1.Panel2.ResumeLayout(false);
 			this.splitContainer1.ResumeLayout(false);
 			this.panel1.ResumeLayout(false);
-			this.pnStatus.ResumeLayout(false);
+			this.pnlStatus.ResumeLayout(false);
 			this.pnlBottomRight.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}

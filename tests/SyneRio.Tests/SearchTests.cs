@@ -47,7 +47,7 @@ namespace SyneRio.Tests
 
         static IEnumerable<DataGridViewRow> Rows(SearchFilesForm search)
         {
-            return TestEnv.Get<GridViewFileList>(search, "_dataGridView1").Rows.Cast<DataGridViewRow>();
+            return TestEnv.Get<GridViewFileList>(search, "_dataGridView").Rows.Cast<DataGridViewRow>();
         }
 
         SearchFilesForm Open(QueueTreeNode selected)
@@ -114,7 +114,7 @@ namespace SyneRio.Tests
 
             TestEnv.Call(search, "btnClear_Click", null, EventArgs.Empty);
             Assert.Empty(Rows(search));
-            Assert.Empty(TestEnv.Get<GridViewFileList>(search, "_dataGridView1").Columns);
+            Assert.Empty(TestEnv.Get<GridViewFileList>(search, "_dataGridView").Columns);
             Assert.Equal(1, TestEnv.Get<Panel>(search, "pnlOptions").Controls.Count);
             search.Close();
         }
