@@ -704,21 +704,21 @@ namespace SyneRio
         private SearchPanel CreateSearchPanel()
         {
             SearchPanel new_search = new SearchPanel();
-            new_search.AddSearchStatus( new FileItemSearchStatus("Status", "Status"), true);
-            new_search.AddSearchStatus(new FileItemSearchAddendum("F_Addendum", "Addendum"), false);
+            new_search.AddSearchTerm( new FileItemSearchStatus("Status", "Status"), true);
+            new_search.AddSearchTerm(new FileItemSearchAddendum("F_Addendum", "Addendum"), false);
 
-            new_search.AddSearchStatus(new FileItemFieldSearchTerm("R_Surname", "Author", "R_Surname"), false);
-            new_search.AddSearchStatus(new FileItemFieldSearchTerm("P_Surname", "Typist", "P_Surname"), false);
-            new_search.AddSearchStatus(new FileItemFieldSearchTerm("F_Subject", ConsoleSettings.FieldLabels.SubjectLabel, "F_Subject"), false);
-            new_search.AddSearchStatus(new FileItemFieldSearchTerm("F_Matter", ConsoleSettings.FieldLabels.MatterLabel, "F_Matter"), false);
-            new_search.AddSearchStatus(new FileItemFieldSearchTerm("F_DocType", ConsoleSettings.FieldLabels.DocTypeLabel, "F_DocType"), false);
-            new_search.AddSearchStatus(new FileItemFieldSearchTerm("F_DocName", ConsoleSettings.FieldLabels.DocNameLabel, "F_DocName"), false);
+            new_search.AddSearchTerm(new FileItemFieldSearchTerm("R_Surname", "Author", "R_Surname"), false);
+            new_search.AddSearchTerm(new FileItemFieldSearchTerm("P_Surname", "Typist", "P_Surname"), false);
+            new_search.AddSearchTerm(new FileItemFieldSearchTerm("F_Subject", ConsoleSettings.FieldLabels.SubjectLabel, "F_Subject"), false);
+            new_search.AddSearchTerm(new FileItemFieldSearchTerm("F_Matter", ConsoleSettings.FieldLabels.MatterLabel, "F_Matter"), false);
+            new_search.AddSearchTerm(new FileItemFieldSearchTerm("F_DocType", ConsoleSettings.FieldLabels.DocTypeLabel, "F_DocType"), false);
+            new_search.AddSearchTerm(new FileItemFieldSearchTerm("F_DocName", ConsoleSettings.FieldLabels.DocNameLabel, "F_DocName"), false);
 
-            new_search.AddSearchStatus(new FileItemDateSearchTerm("DateCreated", "Date Created", FileItemDateSearchTerm.DateFields.DateCreated), false);
-            new_search.AddSearchStatus(new FileItemDateSearchTerm("DateSent", "Date Sent", FileItemDateSearchTerm.DateFields.DateSent), false);
-            new_search.AddSearchStatus(new FileItemDateSearchTerm("LastModified", "Date Modified", FileItemDateSearchTerm.DateFields.DateModified), false);
-            new_search.AddSearchStatus(new FileItemDateSearchTerm("Required", "Date Required", FileItemDateSearchTerm.DateFields.DateRequired), false);
-            new_search.AddSearchStatus(new FileItemDateSearchTerm("DateCompleted", "Date Completed", FileItemDateSearchTerm.DateFields.DateCompleted), false);
+            new_search.AddSearchTerm(new FileItemDateSearchTerm("DateCreated", "Date Created", FileItemDateSearchTerm.DateFields.DateCreated), false);
+            new_search.AddSearchTerm(new FileItemDateSearchTerm("DateSent", "Date Sent", FileItemDateSearchTerm.DateFields.DateSent), false);
+            new_search.AddSearchTerm(new FileItemDateSearchTerm("LastModified", "Date Modified", FileItemDateSearchTerm.DateFields.DateModified), false);
+            new_search.AddSearchTerm(new FileItemDateSearchTerm("Required", "Date Required", FileItemDateSearchTerm.DateFields.DateRequired), false);
+            new_search.AddSearchTerm(new FileItemDateSearchTerm("DateCompleted", "Date Completed", FileItemDateSearchTerm.DateFields.DateCompleted), false);
 
             return new_search;
         }

@@ -97,15 +97,15 @@ namespace SyneRio
         /// The item is added even when select is false or the selection fails. A false return only
         /// means that selecting it threw.
         /// </summary>
-        public bool AddSearchStatus(FileItemSearchTerm search_status, bool select)
+        public bool AddSearchTerm(FileItemSearchTerm search_term, bool select)
         {
             bool add_result = true;
-            _propertyBox.Items.Add(search_status);
+            _propertyBox.Items.Add(search_term);
             try
             {
                 if (select)
                 {
-                    _propertyBox.SelectedItem = search_status;
+                    _propertyBox.SelectedItem = search_term;
                 }
             }
             catch

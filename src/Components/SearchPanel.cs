@@ -79,17 +79,17 @@ namespace SyneRio.Components
         /// <summary>
         /// Selects this item in the list, if 'select' is true
         /// </summary>
-        public bool AddSearchStatus(FileItemSearchTerm search_status, bool select)
+        public bool AddSearchTerm(FileItemSearchTerm search_term, bool select)
         {
             bool index_found = true;
 
-            _propertyBox.Items.Add(search_status);
+            _propertyBox.Items.Add(search_term);
 
             try
             {
                 if(select)
                 {
-                    _propertyBox.SelectedItem = search_status;
+                    _propertyBox.SelectedItem = search_term;
                 }
             }
             catch 

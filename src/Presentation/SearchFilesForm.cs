@@ -468,19 +468,19 @@ namespace SyneRio.Presentation
 		internal static SearchPanel CreateSearchPanel()
 		{
 			SearchPanel result = new SearchPanel();
-			result.AddSearchStatus(new FileItemSearchStatus("Status", "Status"), true);
-			result.AddSearchStatus(new FileItemSearchAddendum("F_Addendum", "Addendum"), false);
-			result.AddSearchStatus(new FileItemFieldSearchTerm("R_Surname", "Author", "R_Surname"), false);
-			result.AddSearchStatus(new FileItemFieldSearchTerm("P_Surname", "Typist", "P_Surname"), false);
-			result.AddSearchStatus(new FileItemFieldSearchTerm("F_Subject", FieldLabels.SubjectLabel, "F_Subject"), false);
-			result.AddSearchStatus(new FileItemFieldSearchTerm("F_Matter", FieldLabels.MatterLabel, "F_Matter"), false);
-			result.AddSearchStatus(new FileItemFieldSearchTerm("F_DocType", FieldLabels.DocTypeLabel, "F_DocType"), false);
-			result.AddSearchStatus(new FileItemFieldSearchTerm("F_DocName", FieldLabels.DocNameLabel, "F_DocName"), false);
-			result.AddSearchStatus(new FileItemDateSearchTerm("DateCreated", "Date Created", DateFields.DateCreated), false);
-			result.AddSearchStatus(new FileItemDateSearchTerm("DateSent", "Date Sent", DateFields.DateSent), false);
-			result.AddSearchStatus(new FileItemDateSearchTerm("LastModified", "Date Modified", DateFields.DateModified), false);
-			result.AddSearchStatus(new FileItemDateSearchTerm("Required", "Date Required", DateFields.DateRequired), false);
-			result.AddSearchStatus(new FileItemDateSearchTerm("DateCompleted", "Date Completed", DateFields.DateCompleted), false);
+			result.AddSearchTerm(new FileItemSearchStatus("Status", "Status"), true);
+			result.AddSearchTerm(new FileItemSearchAddendum("F_Addendum", "Addendum"), false);
+			result.AddSearchTerm(new FileItemFieldSearchTerm("R_Surname", "Author", "R_Surname"), false);
+			result.AddSearchTerm(new FileItemFieldSearchTerm("P_Surname", "Typist", "P_Surname"), false);
+			result.AddSearchTerm(new FileItemFieldSearchTerm("F_Subject", FieldLabels.SubjectLabel, "F_Subject"), false);
+			result.AddSearchTerm(new FileItemFieldSearchTerm("F_Matter", FieldLabels.MatterLabel, "F_Matter"), false);
+			result.AddSearchTerm(new FileItemFieldSearchTerm("F_DocType", FieldLabels.DocTypeLabel, "F_DocType"), false);
+			result.AddSearchTerm(new FileItemFieldSearchTerm("F_DocName", FieldLabels.DocNameLabel, "F_DocName"), false);
+			result.AddSearchTerm(new FileItemDateSearchTerm("DateCreated", "Date Created", DateFields.DateCreated), false);
+			result.AddSearchTerm(new FileItemDateSearchTerm("DateSent", "Date Sent", DateFields.DateSent), false);
+			result.AddSearchTerm(new FileItemDateSearchTerm("LastModified", "Date Modified", DateFields.DateModified), false);
+			result.AddSearchTerm(new FileItemDateSearchTerm("Required", "Date Required", DateFields.DateRequired), false);
+			result.AddSearchTerm(new FileItemDateSearchTerm("DateCompleted", "Date Completed", DateFields.DateCompleted), false);
 
 			return result;
 		}
