@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using SyneRio.Library.Search.Enums;
 using System;
 using SyneRio.Library.General;
+using SyneRio.Library.File.Enums;
 
 namespace SyneRio.Library.Search
 {
@@ -20,7 +21,7 @@ namespace SyneRio.Library.Search
             _user_value.DropDownStyle = ComboBoxStyle.DropDownList;
             // The list index is the status code, so the items must be added in code order from 0
             // to 2.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < (int)FILE_STATUS.MAX_STATUS; i++)
             {
                 _user_value.Items.Add(FileListItem.CreateStatusText(i));
             }
@@ -47,14 +48,13 @@ namespace SyneRio.Library.Search
             bool ret = false;
             try
             {
-                int value = _selected_value;
                 switch ((SearchOperatorTypes)_selectedOperator.OperatorVal)
                 {
                     case SearchOperatorTypes.IS:
-                        ret = value == file_item.Status;
+                        ret = _selected_value == file_item.Status;
                         break;
                     case SearchOperatorTypes.IS_NOT:
-                        ret = value != file_item.Status;
+                        ret = _selected_value != file_item.Status;
                         break;
                 }
             }
