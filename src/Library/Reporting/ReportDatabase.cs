@@ -90,13 +90,13 @@ namespace SyneRio.Library.Reporting
                 reader.Close();
                 reader = null;
 
-                //Get the names and left sentence work for the field columns.
+                //Get the names for the field columns.
                 try
                 {
                     //Select all field names 
-                    string sql2 = "SELECT * FROM FieldTableNames";
-                    OleDbCommand obj_Command2 = new OleDbCommand(sql2, obj_Connection);
-                    reader = obj_Command2.ExecuteReader();
+                    sql = "SELECT * FROM FieldTableNames";
+                    obj_Command = new OleDbCommand(sql, obj_Connection);
+                    reader = obj_Command.ExecuteReader();
                     //-------------------------------------------------------
                     while (reader.Read())
                     {
@@ -116,9 +116,9 @@ namespace SyneRio.Library.Reporting
                 try
                 {
                     //Select all date-time names
-                    string sql3 = "SELECT * FROM DateTimeTableNames";
-                    OleDbCommand obj_Command3 = new OleDbCommand(sql3, obj_Connection);
-                    reader = obj_Command3.ExecuteReader();
+                    sql = "SELECT * FROM DateTimeTableNames";
+                    obj_Command = new OleDbCommand(sql, obj_Connection);
+                    reader = obj_Command.ExecuteReader();
                     //-------------------------------------------------------
                     while (reader.Read())
                     {
@@ -136,9 +136,9 @@ namespace SyneRio.Library.Reporting
                 try
                 {
                     //Select all record numbers here
-                    string sql4 = "SELECT RECORD_NUMBER FROM Filenames";
-                    OleDbCommand obj_Command4 = new OleDbCommand(sql4, obj_Connection);
-                    reader = obj_Command4.ExecuteReader();
+                    sql = "SELECT RECORD_NUMBER FROM Filenames";
+                    obj_Command = new OleDbCommand(sql, obj_Connection);
+                    reader = obj_Command.ExecuteReader();
                     //-------------------------------------------------------
                     int num_files = 0;
                     // Rows are counted one by one; NumFiles stays at its default if the query
@@ -192,9 +192,9 @@ namespace SyneRio.Library.Reporting
 
             bool success = false;
 
-            foreach (FileItemSearchTerm fer in search_terms)
+            foreach (FileItemSearchTerm search_term in search_terms)
             {
-                _search_terms.Add(fer);
+                _search_terms.Add(search_term);
             }
             _table_columns.Keywords.AddRange( field_columns.Keywords);
             _date_columns.Keywords.AddRange( date_columns.Keywords);
@@ -203,9 +203,9 @@ namespace SyneRio.Library.Reporting
             _filelistKeywords.Keywords.AddRange(field_columns.Keywords);
             // Every keyword a search term needs is also loaded from each file, so Matches can read
             // values that are not report columns.
-            foreach (FileItemSearchTerm fst in _search_terms)
+            foreach (FileItemSearchTerm search_term in _search_terms)
             {
-                foreach (KeywordFieldNameAssociation key_item in fst.Keywords.Keywords)
+                foreach (KeywordFieldNameAssociation key_item in search_term.Keywords.Keywords)
                 {
                     _filelistKeywords.AddKeyword(key_item);
                 }
@@ -463,14 +463,14 @@ namespace SyneRio.Library.Reporting
                     {
                         object val = reader.GetValue(i);
                         string name = reader.GetName(i);
-                        if (name == "Comments")
+                        if (name == DatabaseProperties.COMMENTS_COLUMN)
                         {
                             // The casts assume non-null values; a DBNull throws and leaves the
                             // defaults.
                             comments = ((string)val).Trim();
                         }
                         else
-                            if (name == "And_OR_Results")
+                            if (name == DatabaseProperties.AND_COLUMN)
                             {
                                 and_results = ((int)val) > 0;
                             }
@@ -500,12 +500,12 @@ namespace SyneRio.Library.Reporting
             {
                 object val = reader.GetValue(i);
                 string name = reader.GetName(i);
-                if (name == "FieldName")
+                if (name == FieldTableNames.FIELD_NAME)
                 {
                     field_name = ((string)val).Trim();
                 }
                 else
-                    if (name == "DisplayName")
+                    if (name == FieldTableNames.DISPLAY_NAME)
                     {
                         full_name = ((string)val).Trim();
                     }
@@ -530,17 +530,17 @@ namespace SyneRio.Library.Reporting
             {
                 object val = reader.GetValue(i);
                 string name = reader.GetName(i);
-                if (name == "SearchParameter")
+                if (name == Searchterms.SEARCH_NAME_COLUMN)
                 {
                     col_name = ((string)val).Trim();
                 }
                 else
-                    if (name == "SearchValue")
+                    if (name == Searchterms.SELECT_VALUE)
                     {
                         cond = ((string)val).Trim();
                     }
                     else
-                        if (name == "Operator")
+                        if (name == Searchterms.OPERATOR)
                         {
                             op = ((string)val).Trim();
                         }
