@@ -2,6 +2,7 @@ using Microsoft.Office.Interop.Excel;
 using System.Reflection;
 using JetOleDb;
 using SyneRio.Library.DatabaseTables;
+using SyneRio.Library.DataBaseTables;
 using File=SyneRio.Library.File;
 using SyneRio.Library.General;
 
@@ -36,9 +37,7 @@ namespace SyneRio.Library.Reporting
 
 			try
 			{
-				string sqlString;
-
-				sqlString = "SELECT ";
+				string sqlString = "SELECT ";
 
 				for (int i = 0; i < _database_info.DateTimeNames.Keywords.Count; i++)
 				{
@@ -52,15 +51,13 @@ namespace SyneRio.Library.Reporting
 				sqlString += " FROM IafDatesAndTimes where FileReference = " + record_number;
 
 				OleDbCommand myOleDbCommand = new OleDbCommand(sqlString, _obj_Connection);
-				OleDbDataReader myOleDbDataReader;
-				myOleDbDataReader = myOleDbCommand.ExecuteReader();
+				OleDbDataReader myOleDbDataReader = myOleDbCommand.ExecuteReader();
 
                 while(myOleDbDataReader.Read())
 				{
 					for(int i=0; i< myOleDbDataReader.FieldCount; i++)
 					{
 						object val = myOleDbDataReader.GetValue(i);
-						string fname = myOleDbDataReader.GetName(i);
 						KeywordFieldNameAssociation key = (KeywordFieldNameAssociation) _database_info.DateTimeNames.Keywords[i];
 						// A DBNull value becomes an empty string.
 						key.Text = val.ToString();
@@ -85,9 +82,7 @@ namespace SyneRio.Library.Reporting
 
 			try
 			{
-				string sqlString;
-
-				sqlString = "SELECT ";
+				string sqlString = "SELECT ";
 
 				for (int i = 0; i < _database_info.FieldNames.Keywords.Count; i++)
 				{
@@ -100,15 +95,13 @@ namespace SyneRio.Library.Reporting
 
 
 				OleDbCommand myOleDbCommand = new OleDbCommand(sqlString, _obj_Connection);
-				OleDbDataReader myOleDbDataReader;
-				myOleDbDataReader = myOleDbCommand.ExecuteReader();
+				OleDbDataReader myOleDbDataReader = myOleDbCommand.ExecuteReader();
 
                 while(myOleDbDataReader.Read())
 				{
 					for(int i=0; i< myOleDbDataReader.FieldCount; i++)
 					{
 						object val = myOleDbDataReader.GetValue(i);
-						string fname = myOleDbDataReader.GetName(i);
 						KeywordFieldNameAssociation key = (KeywordFieldNameAssociation) _database_info.FieldNames.Keywords[i];
 						key.Text = val.ToString();
 					}
@@ -207,9 +200,9 @@ namespace SyneRio.Library.Reporting
 						{
 							object val = myOleDbDataReader.GetValue(i);
 							string fname = myOleDbDataReader.GetName(i);
-							if (fname == "FileName")
+							if (fname == FilenamesTable.FILE_NAME)
 								my_filename = (string) val;
-							else if (fname == "RECORD_NUMBER")
+							else if (fname == FilenamesTable.PRIMARY_KEY)
 								record_number = (int) val;
 						}
 						field = 1;
