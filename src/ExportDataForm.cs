@@ -389,9 +389,9 @@ namespace SyneRio
         {
             try
             {
-                int v = current_record * 100;
-                v /= total_records;
-                progressBar1.Value = v;
+                int percent = current_record * 100;
+                percent /= total_records;
+                progressBar1.Value = percent;
             }
             catch
             {
@@ -533,7 +533,7 @@ namespace SyneRio
         /// <summary>
         /// This does the actual export
         /// </summary>
-        private void ExportDatabse()
+        private void ExportDatabase()
         {
             _exporter.ExportDatabase();
             // The event is set before the Invoke so StopThread, polling on the UI thread, sees the
@@ -607,7 +607,7 @@ namespace SyneRio
             EnableButtons(false);
             progressBar1.Value = 0;
 
-            _workerThread = new System.Threading.Thread(ExportDatabse);
+            _workerThread = new System.Threading.Thread(ExportDatabase);
             _workerThread.Name = "BRAVEBEX Console Manager Database Exporter";
             _workerThread.Start();
         }
@@ -641,11 +641,11 @@ namespace SyneRio
             save_dlg.InitialDirectory = ConsoleSettings.ApplicationDataPath;
             if (save_dlg.ShowDialog() == DialogResult.OK)
             {
-                FileItemKeywords v = GetSelectedFields();
+                FileItemKeywords selected = GetSelectedFields();
 
                 StreamWriter writer = File.CreateText(save_dlg.FileName);
 
-                foreach (KeywordFieldNameAssociation f_name in v.Keywords)
+                foreach (KeywordFieldNameAssociation f_name in selected.Keywords)
                 {
                     // One FieldName per line. This is the format the load handler matches with
                     // CheckItem.
