@@ -18,7 +18,7 @@ namespace LicenceServer
         private const string SECRET_KEY = "<SECRET_KEY>";
         private bool _connected = false;
         private int _listen_port;
-        private int _sever_tcp_port; // internal port
+        private int _server_tcp_port; // internal port
         private UdpClient _usck = null;
         private Socket _sending_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
         
@@ -42,7 +42,7 @@ namespace LicenceServer
         public ClientListener(int tcp_port)
         {
             // Set the vars
-            _sever_tcp_port = tcp_port;
+            _server_tcp_port = tcp_port;
 
             // Set up the sending socket
             _sending_socket.EnableBroadcast = true; // Make sure we are able to broadcast
@@ -78,7 +78,7 @@ namespace LicenceServer
         /// </summary>
         /// <param name="sending_end_point"></param>
         /// <param name="message"></param>
-        public void sendUndeadedMessage(IPEndPoint sending_end_point, String message)
+        public void sendUnheadedMessage(IPEndPoint sending_end_point, String message)
         {
             try
             {

@@ -24,13 +24,13 @@ namespace SyneRio.LicenceServerManager
             get { return _listen_port; }
         }
 
-        int _sever_tcp_port;
+        int _server_tcp_port;
 
         Socket _sending_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 
         public ClientListener(int tcp_port)
         {
-            _sever_tcp_port = tcp_port;
+            _server_tcp_port = tcp_port;
             _sending_socket.EnableBroadcast = true;
             _sending_socket.DontFragment = true; 
         }
@@ -59,7 +59,7 @@ namespace SyneRio.LicenceServerManager
             }
         }
 
-        public void sendUndeadedMessage(IPEndPoint sending_end_point, string message)
+        public void sendUnheadedMessage(IPEndPoint sending_end_point, string message)
         {
 
             try

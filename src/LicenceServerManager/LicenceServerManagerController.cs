@@ -39,7 +39,7 @@ namespace SyneRio.LicenceServerManager
 
         public void addServer(string hostname)
         {
-            IPAddress address = SocketListener.getIpAdddressFromHostname(hostname);
+            IPAddress address = SocketListener.getIpAddressFromHostname(hostname);
             if (address != null && !_hosts.Contains(address))
             {
                 _hosts.Add(address);
@@ -70,7 +70,7 @@ namespace SyneRio.LicenceServerManager
 
         public void connect(IPEndPoint server_endpoint)
         {
-            _udpListener.sendUndeadedMessage(server_endpoint,
+            _udpListener.sendUnheadedMessage(server_endpoint,
                 LicenceClientManagerInterface.createManagerMessageHeader(LicenceClientManagerInterface.MANAGER_REQUEST.LOGIN));
         }
 
@@ -131,7 +131,7 @@ namespace SyneRio.LicenceServerManager
 
         void requestLicenceDetails(RemoteLicenceServer server)
         {
-            _udpListener.sendUndeadedMessage(new IPEndPoint(server.ServerIpAddress, server.UDPPort),
+            _udpListener.sendUnheadedMessage(new IPEndPoint(server.ServerIpAddress, server.UDPPort),
                 LicenceClientManagerInterface.createManagerMessageHeader(LicenceClientManagerInterface.MANAGER_REQUEST.REQUEST_LICENCE_DETAILS));
         }
 

@@ -3440,7 +3440,7 @@ namespace SyneRio.Presentation
             System.Net.IPEndPoint server_end_point = new System.Net.IPEndPoint(server.ServerIpAddress, server.UDPPort);
             string message = LicenceClientManagerInterface.createManagerMessageHeader(LicenceClientManagerInterface.MANAGER_REQUEST.RELOAD_LICENCES);
 
-            _licenceServerController._udpListener.sendUndeadedMessage(server_end_point, message);
+            _licenceServerController._udpListener.sendUnheadedMessage(server_end_point, message);
         }
 
         void reloadImageList()
