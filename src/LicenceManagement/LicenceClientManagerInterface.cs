@@ -36,7 +36,7 @@ namespace SyneRio.LicenceServerManager
         /// <summary>
         /// Message header strings passed to the Licence Server
         /// </summary>
-        public const string SEVER_HEADER_ROOT = "qslicenceserver";
+        public const string SERVER_HEADER_ROOT = "qslicenceserver";
 
         public const string MESSAGE_DATA = "messagedata";
         /// <summary>

@@ -98,7 +98,7 @@ namespace SyneRio.LicenceServerManager
 
             public DateTime MaintenanceDate { get { return _maintenance_date; } }
 
-            public static IPAddress getIpAdddressFromHostname(string hostname)
+            public static IPAddress getIpAddressFromHostname(string hostname)
             {
                 IPAddress addr = null;
 
