@@ -151,7 +151,7 @@ namespace SyneRio.LicenceServerManager
                 }
             }
 
-            public int TCPPPort
+            public int TCPPort
             {
                 get
                 {

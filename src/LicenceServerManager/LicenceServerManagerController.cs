@@ -200,7 +200,7 @@ namespace SyneRio.LicenceServerManager
             StringBuilder text = new StringBuilder();
             ServerDetails id = server.ServerId;
             text.AppendLine("Computer: " + id.ComputerName);
-            text.AppendLine("Address: " + server.ServerIpAddress + "  UDP: " + server.UDPPort + "  TCP: " + id.TCPPPort);
+            text.AppendLine("Address: " + server.ServerIpAddress + "  UDP: " + server.UDPPort + "  TCP: " + id.TCPPort);
             text.AppendLine("CPU: " + id.CPUId + "  BIOS: " + id.BiosSerial + "  Hard drive: " + id.HardDriveSerial);
             foreach (LicencePermissions permission in server.getLicencePermissions)
             {

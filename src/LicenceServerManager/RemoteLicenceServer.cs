@@ -33,7 +33,7 @@ namespace SyneRio.LicenceServerManager
 
         public bool ConnectTCP()
         {
-            bool connect_tcp = _tcpClient.connect(_server_address, _server_details.TCPPPort);
+            bool connect_tcp = _tcpClient.connect(_server_address, _server_details.TCPPort);
 
             if (connect_tcp)
             {
@@ -57,7 +57,7 @@ namespace SyneRio.LicenceServerManager
                 XmlElement rootNode = xmlDoc.DocumentElement;
                 string rootNodeName = rootNode.Name;
 
-                if (string.Equals(rootNodeName, "qslicenceserver"))
+                if (string.Equals(rootNodeName, LicenceClientManagerInterface.SERVER_HEADER_ROOT))
                 {
 
                     foreach (XmlElement node in rootNode)
@@ -65,7 +65,7 @@ namespace SyneRio.LicenceServerManager
                         rootNodeName = node.Name;
                         switch (rootNodeName)
                         {
-                            case "serverinfo":
+                            case ServerDetails.INFO_HEADER:
                                 ServerDetails pc_info = ServerDetails.createFromXml(node);
 
                                 if (_server_details != pc_info)
@@ -77,21 +77,20 @@ namespace SyneRio.LicenceServerManager
 
                                 break;
 
-                            case "messagedata":
+                            case LicenceClientManagerInterface.MESSAGE_DATA:
                                 try
                                 {
-                                    string messageNodeType = node.GetAttribute("type");
+                                    string messageNodeType = node.GetAttribute(LicenceClientManagerInterface.MESSAGE_DATA_TYPE);
 
                                     switch (messageNodeType)
                                     {
-                                        case "generalLicence": loadGeneralLicenceInfo(node); break;
+                                        case LicenceClientManagerInterface.GENERAL_LICENCE_TYPE: loadGeneralLicenceInfo(node); break;
 
-                                        case "detailLicence": loadDetailedLicenceInfo(node); break;
+                                        case LicenceClientManagerInterface.DETAIL_LICENCE_TYPE: loadDetailedLicenceInfo(node); break;
                                     }
                                 }
                                 catch (Exception err)
                                 {
-                                    string error_string = err.Message;
                                 }
                                 break;
                         }
@@ -144,7 +143,7 @@ namespace SyneRio.LicenceServerManager
         {
             try
             {
-                return _server_details.ComputerName + " " + this.ServerIpAddress.ToString() + " UDP: " + UDPPort.ToString() + " TCP:" + _server_details.TCPPPort.ToString();
+                return _server_details.ComputerName + " " + this.ServerIpAddress.ToString() + " UDP: " + UDPPort.ToString() + " TCP:" + _server_details.TCPPort.ToString();
             }
             catch
             {
@@ -154,7 +153,7 @@ namespace SyneRio.LicenceServerManager
 
         public void updateServerDetails(ServerDetails server_details)
         {
-            bool change_tcp_port = (_server_details.TCPPPort != server_details.TCPPPort);
+            bool change_tcp_port = (_server_details.TCPPort != server_details.TCPPort);
             _server_details = server_details;
 
             if (change_tcp_port && _serverDetailsChanged != null)
@@ -324,9 +323,9 @@ namespace SyneRio.LicenceServerManager
                 string nodeName = node.Name;
                 switch (nodeName)
                 {
-                    case "productclients":
-                        string attributName = node.GetAttribute("type");
-                        QSClient.QSPRODUCT product_type = QSClient.getProductType(attributName);
+                    case LicenceClientManagerInterface.PRODUCT_CLIENTS_TYPE:
+                        string attributeName = node.GetAttribute(LicenceClientManagerInterface.MESSAGE_DATA_TYPE);
+                        QSClient.QSPRODUCT product_type = QSClient.getProductType(attributeName);
 
                         reloadConnectedProductList(node, product_type);
                         break;

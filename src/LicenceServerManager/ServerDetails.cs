@@ -50,7 +50,7 @@ namespace SyneRio.LicenceServerManager
 		{
 			get { return _computer_name; }
 		}
-		public int TCPPPort
+		public int TCPPort
 		{
 			get { return _tcp_port; }
 		}

@@ -161,7 +161,7 @@ namespace SyneRio.Tests
                 Assert.Equal("3-Dec-26 14:05:09", LicenceClientManagerInterface.dateTimeToString(new DateTime(2026, 12, 3, 14, 5, 9)));
                 TestEnv.Call(controller, "serverReply", endpoint, "777 QsLicenceServer <qslicenceserver><serverinfo><computername>A</computername>"
                     + "<startuptime>3-Dec-26 14:05:09</startuptime><port>5000</port></serverinfo></qslicenceserver>");
-                Assert.Equal(5000, found.ServerId.TCPPPort);
+                Assert.Equal(5000, found.ServerId.TCPPort);
                 found = null;
                 TestEnv.Call(controller, "serverReply", endpoint, "777 QsLicenceServer <qslicenceserver><serverinfo><computername>B</computername>"
                     + "<port>none</port></serverinfo></qslicenceserver>");
