@@ -61,24 +61,24 @@ namespace SyneRio
         /// </summary>
         public static Bitmap changeBitmapColour(Bitmap src, Color new_colour)
         {
-            Bitmap scnd = new Bitmap(src);
-            for (int wdx = 0; wdx < scnd.Width; wdx++)
+            Bitmap new_bitmap = new Bitmap(src);
+            for (int wdx = 0; wdx < new_bitmap.Width; wdx++)
             {
-                for (int hdx = 0; hdx < scnd.Height; hdx++)
+                for (int hdx = 0; hdx < new_bitmap.Height; hdx++)
                 {
-                    int col = scnd.GetPixel(wdx, hdx).ToArgb();
+                    int col = new_bitmap.GetPixel(wdx, hdx).ToArgb();
                     if (col == DEF_FOLDER_COLOUR)
                     {
-                        scnd.SetPixel(wdx, hdx, new_colour);
+                        new_bitmap.SetPixel(wdx, hdx, new_colour);
                     }
                     else if (col == TRANSPARENT_MASK)
                     {
-                        scnd.SetPixel(wdx, hdx, Color.Transparent);
+                        new_bitmap.SetPixel(wdx, hdx, Color.Transparent);
                     }
 
                 }
             }
-            return scnd;
+            return new_bitmap;
         }
 
         /// <summary>
