@@ -517,14 +517,14 @@ namespace SyneRio
                 {
                     try
                     {
-                        SearchPanel search_term = (SearchPanel)pnlOptions.Controls[i];
-                        FileItemSearchTerm srch = search_term.SelectedSearchTerm;
+                        SearchPanel search_panel = (SearchPanel)pnlOptions.Controls[i];
+                        FileItemSearchTerm search_term = search_panel.SelectedSearchTerm;
 
-                        _searchTerms.Add(srch);
+                        _searchTerms.Add(search_term);
 
-                        if (!_dataGridView.Columns.Contains(srch.GridColumnName))
+                        if (!_dataGridView.Columns.Contains(search_term.GridColumnName))
                         {
-                            _dataGridView.Columns.Add(srch.GridColumnName, srch.ToString());
+                            _dataGridView.Columns.Add(search_term.GridColumnName, search_term.ToString());
                         }
                     }
                     catch { }
