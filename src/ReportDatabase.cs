@@ -92,8 +92,8 @@ namespace SyneRio
                 // Any failure here, including a missing SearchTerms table or unreadable file,
                 // returns an empty DatabaseInfo with no message.
                 OleDbConnection obj_Connection = OpenDatabase();
-                string email_insert_stringquery = "SELECT * FROM SearchTerms";
-                OleDbCommand command = new OleDbCommand(email_insert_stringquery, obj_Connection);
+                string sql = "SELECT * FROM SearchTerms";
+                OleDbCommand command = new OleDbCommand(sql, obj_Connection);
                 OleDbDataReader reader = command.ExecuteReader();
                 while (reader.Read())
                 {
@@ -105,8 +105,8 @@ namespace SyneRio
 
                 try
                 {
-                    email_insert_stringquery = "SELECT * FROM FieldTableNames";
-                    command = new OleDbCommand(email_insert_stringquery, obj_Connection);
+                    sql = "SELECT * FROM FieldTableNames";
+                    command = new OleDbCommand(sql, obj_Connection);
                     reader = command.ExecuteReader();
                     while (reader.Read())
                     {
@@ -120,8 +120,8 @@ namespace SyneRio
 
                 try
                 {
-                    email_insert_stringquery = "SELECT * FROM DateTimeTableNames";
-                    command = new OleDbCommand(email_insert_stringquery, obj_Connection);
+                    sql = "SELECT * FROM DateTimeTableNames";
+                    command = new OleDbCommand(sql, obj_Connection);
                     reader = command.ExecuteReader();
                     while (reader.Read())
                     {
@@ -137,8 +137,8 @@ namespace SyneRio
                 {
                     // Counts rows by reading them all; a database with no Filenames table shows a
                     // message box and NumFiles keeps its default.
-                    email_insert_stringquery = "SELECT RECORD_NUMBER FROM Filenames";
-                    command = new OleDbCommand(email_insert_stringquery, obj_Connection);
+                    sql = "SELECT RECORD_NUMBER FROM Filenames";
+                    command = new OleDbCommand(sql, obj_Connection);
                     reader = command.ExecuteReader();
                     int count = 0;
                     while (reader.Read())
@@ -410,9 +410,9 @@ namespace SyneRio
             bool and_results = false;
             try
             {
-                string email_insert_stringquery = "SELECT * FROM DatabaseProperties";
+                string sql = "SELECT * FROM DatabaseProperties";
 
-                OleDbCommand command = new OleDbCommand(email_insert_stringquery, obj_Connection);
+                OleDbCommand command = new OleDbCommand(sql, obj_Connection);
                 OleDbDataReader reader = command.ExecuteReader();
                 while (reader.Read())
                 {
