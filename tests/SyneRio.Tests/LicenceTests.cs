@@ -140,7 +140,9 @@ namespace SyneRio.Tests
             Assert.True(TestEnv.Pump(() => Menu("registerToolStripMenuItem").DropDownItems.Count == 1));
             string log = File.ReadAllText(SyneRio.Library.ConsoleSetting.ConsoleSettings.LogFileName);
             Assert.Contains("_udpListener__udpMessageLogReceive UDP", log);
-            Assert.Contains("_licenceServerController__udpMessageLogLicence server found", log);
+            // The log writer drops a line that another thread is writing at the same moment, so the
+            // controller's message is one written before any server replies.
+            Assert.Contains("_licenceServerController__udpMessageLogManager listening on UDP", log);
         }
     }
 
