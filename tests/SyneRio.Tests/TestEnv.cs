@@ -197,7 +197,19 @@ namespace SyneRio.Tests
         public static string[] CompanionLog()
         {
             string log = Path.Combine(SyneRio.Library.General.Shell.GetPathForApplicationShell(), "companion.log");
-            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+            List<string> lines = new List<string>();
+            if (File.Exists(log))
+            {
+                // Shared for writing, as a companion may be appending its line at this moment.
+                using (StreamReader reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                    {
+                        lines.Add(line);
+                    }
+                }
+            }
+            return lines.ToArray();
         }
     }
 }
